@@ -1,0 +1,15 @@
+using coonda.mdk;
+
+namespace coonda.listener
+{
+    /// <summary>
+    /// Holds no state, and constructing it has no side effects.
+    /// </summary>
+    class Listener
+    {
+        public Listener()
+        {
+        }
+
+    }
+}

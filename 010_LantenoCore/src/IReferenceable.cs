@@ -1,0 +1,13 @@
+namespace Lanteno.Core
+{
+    using System;
+
+    /// <summary>
+    /// Anything identified by a URI string.
+    /// </summary>
+    public interface IReferenceable
+    {
+        string Uri { get; }
+    }
+
+}

@@ -1,0 +1,20 @@
+#region using statements
+
+using System.Data.SqlClient;
+
+#endregion
+
+namespace Lanteno.Core
+{
+    /// <summary>
+    /// Handler signatures for storage events: I/O completion, unresolved references, saving and
+    /// deletion.
+    /// </summary>
+    public delegate void OntologyStorageIOOperationCompleteHandler(object sender, OntologyStorageIOOperationCompleteEventArgs e);
+
+    public delegate void OntologyStorageUnresolvedOperationHandler(object sender, OntologyStorageUnresolvedOperationEventArgs e);
+
+    public delegate void OntologyStorageSavingOperationHandler(object sender, OntologyStorageSavingOperationEventArgs e);
+
+    public delegate void OntologyStorageDeletedOperationHandler(object sender, OntologyStorageDeletedOperationEventArgs e);
+}

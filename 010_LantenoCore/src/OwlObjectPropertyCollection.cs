@@ -1,0 +1,62 @@
+namespace Lanteno.Core
+{
+    public class OwlObjectPropertyCollection : OwlObjectCollection<OwlObjectProperty>
+    {
+        public OwlObjectPropertyCollection(Ontology parent) : base(parent)
+        {
+        }
+
+        /// <summary>
+        /// Adding a property also adds, recursively, every subproperty that resolves.
+        /// </summary>
+        public override void Add(OwlObjectProperty toAdd)
+        {
+            base.Add(toAdd);
+            AddSubproperties(toAdd);
+        }
+
+        private void AddSubproperties(OwlObjectProperty parent)
+        {
+            OwlObjectProperty resolved;
+            // Subproperties that fail to resolve are skipped; a cycle in the subproperty graph
+            // would recurse without end.
+            foreach (IReference<OwlObjectProperty> subproperty in parent.Subproperties)
+            {
+                resolved = subproperty.Resolve();
+                if (resolved != null)
+                    Add(resolved);
+            }
+        }
+
+        public override void Remove(string uri)
+        {
+            // An unknown identifier is ignored.
+            OwlObjectProperty obj = this[uri];
+            if (obj != null)
+                Remove(obj);
+        }
+
+        public override void Remove(OwlObjectProperty toRemove)
+        {
+            // Removal cascades to every resolvable subproperty.
+            base.Remove(toRemove);
+            RemoveSubproperties(toRemove);
+        }
+
+        private void RemoveSubproperties(OwlObjectProperty parent)
+        {
+            OwlObjectProperty resolved;
+            foreach (IReference<OwlObjectProperty> subproperty in parent.Subproperties)
+            {
+                resolved = subproperty.Resolve();
+                if (resolved != null)
+                {
+                    // This call already recurses into the subproperty's own children, so the
+                    // following call walks that branch a second time.
+                    Remove(resolved);
+                    RemoveSubproperties(resolved);
+                }
+            }
+        }
+    }
+}
