@@ -7,7 +7,6 @@ using sk.dordelix.coonda.Application;
 
 using System.Web.Security;
 using System.Security.Principal;
-using sk.dordelix.coonda.Objects.BusinessLogic;
 	
 namespace sk.dordelix.coonda.Application
 {
