@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Web;
 
 using soltelio.abstracts;
 
@@ -6,6 +8,10 @@ namespace DummyModule
 {
     public class DummyModule : AbstractGenerator
     {
+        public DummyModule(HttpContext Vars, Hashtable Config, Hashtable sharedMemory) : base(Vars, Config, sharedMemory)
+        {
+        }
+
         public void test()
         {
             Console.WriteLine("DummyModule online...");
@@ -15,6 +21,13 @@ namespace DummyModule
 		/// Empty override: a request to process data does nothing here.
 		/// </summary>
 		public override void startProcessingData()
+		{
+		}
+
+		/// <summary>
+		/// The module produces nothing.
+		/// </summary>
+		protected override void insertDataToStream()
 		{
 		}
     }

@@ -3,9 +3,6 @@ using System.Web;
 using soltelio;
 using soltelio.abstracts;
 using System.Diagnostics;
-using soltelio.util;
-using soltelio.modules;
-using soltelio.streamer;
 
 namespace GLoginProcessor {
 	public class GLoginProcessor : AbstractGenerator {

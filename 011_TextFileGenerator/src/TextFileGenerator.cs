@@ -4,7 +4,6 @@ using System.Web;
 using System.IO;
 using soltelio;
 using soltelio.abstracts;
-using soltelio.interfaces;
 
 namespace TextFileGenerator
 {

@@ -1,6 +1,5 @@
 using soltelio;
 using soltelio.abstracts;
-using soltelio.interfaces;
 using System;
 using System.Collections;
 using System.Diagnostics;

@@ -35,7 +35,7 @@ namespace soltelio.abstracts
 		/// Order matters: the document must be ended and flushed before the consumer reads the
 		/// stream, and the writer is closed only after the consumer returns.
 		/// </summary>
-		public void startProcessingData()
+		public virtual void startProcessingData()
 		{
 			streamer.startXmlStreaming();
 			insertDataToStream();

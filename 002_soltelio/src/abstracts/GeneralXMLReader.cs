@@ -43,7 +43,7 @@ namespace soltelio.abstracts
 			}
 			catch(Exception e)
 			{
-				ElrevanLoger.addEntry("GeneralXMLReader\r\nCould not process input stream:\r\n"+e.Message+"\r\n\r\n"+e.StackTrace,System.Diagnostics.EventLogEntryType.Error);
+				CoondaLoger.addEntry("GeneralXMLReader\r\nCould not process input stream:\r\n"+e.Message+"\r\n\r\n"+e.StackTrace,System.Diagnostics.EventLogEntryType.Error);
 			}
 		}
 

@@ -106,7 +106,7 @@ namespace soltelio.abstracts
 					writer.Flush();
 				}catch(Exception e)
 				{
-					ElrevanLoger.addEntry("XmlStreamer\r\nException: \n"+e.Message+"\r\n\r\n"+e.StackTrace,System.Diagnostics.EventLogEntryType.Error);
+					CoondaLoger.addEntry("XmlStreamer\r\nException: \n"+e.Message+"\r\n\r\n"+e.StackTrace,System.Diagnostics.EventLogEntryType.Error);
 				}
 			}else
 			{
@@ -115,6 +115,24 @@ namespace soltelio.abstracts
 			
 			
 			streamingXML=false;
+		}
+
+		/// <summary>
+		/// Drops what was written so far and leaves an empty document (an empty root element) in a
+		/// new stream, through whichever writer the mode uses.
+		/// </summary>
+		public void writeNullDocument()
+		{
+			strm=new MemoryStream();
+			startXmlStreaming();
+			if(type==XmlStreamerType.XML_WRITER)
+			{
+				writer.WriteStartElement("null");
+				writer.WriteEndElement();
+			}else
+			{
+				stringWriter.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?><null />");
+			}
 		}
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using coonda.mdk;
 
 namespace coonda.listener
 {

@@ -2,7 +2,7 @@ using System.Diagnostics;
 
 namespace soltelio
 {
-	public static class ElrevanLoger
+	public static class CoondaLoger
 	{
 		private static string sSource = "Elrevan";
 
