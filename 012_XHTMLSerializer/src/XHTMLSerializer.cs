@@ -49,7 +49,7 @@ namespace XHTMLSerializer
             {
                 // The sheet name is resolved under the "res" folder of the application base
                 // directory.
-                transformer.Load(AppDomain.CurrentDomain.BaseDirectory + "res\\" + Config["xslt_sheet"]);
+                transformer.Load(AppDomain.CurrentDomain.BaseDirectory + "res/" + Config["xslt_sheet"]);
             } catch (Exception e)
             {
                 // A failed load leaves the transformer unloaded. The Transform call below then

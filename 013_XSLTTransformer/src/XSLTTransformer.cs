@@ -62,7 +62,7 @@ namespace XSLTTransformer
             XslCompiledTransform oXslt = new XslCompiledTransform();
             // The sheet name is resolved under the "res" folder of the application base directory.
             // A missing file throws on Load.
-            oXslt.Load(AppDomain.CurrentDomain.BaseDirectory + "res\\" + Config["xslt_sheet"]);
+            oXslt.Load(AppDomain.CurrentDomain.BaseDirectory + "res/" + Config["xslt_sheet"]);
 
             XmlReaderSettings settings = new XmlReaderSettings();
             // DTDs are parsed but nothing external is fetched because the resolver is null.

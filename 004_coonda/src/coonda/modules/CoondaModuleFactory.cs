@@ -28,7 +28,7 @@ namespace coonda.modules
 			try
 			{
 				// load assembly
-				Assembly assembly = Assembly.LoadFile(AppDomain.CurrentDomain.BaseDirectory + @"bin\modules\" + moduleName);
+				Assembly assembly = Assembly.LoadFile(AppDomain.CurrentDomain.BaseDirectory + "bin/modules/" + moduleName);
 
 				// find all types in loaded assembly
 				Type[] exportedTypes = assembly.GetTypes();
