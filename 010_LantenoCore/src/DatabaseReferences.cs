@@ -91,43 +91,4 @@ namespace Lanteno.Core
             return "DatabaseReference - ObjectProperty - " + uri;
         }
     }
-
-    /// <summary>
-    /// Provides a database reference specific for Lanteno.Core.OwlDatatypeProperty
-    /// instances. Resolving this database references queries against the database
-    /// during lookup.
-    /// </summary>
-    /// <remarks>
-    /// Database references should only be used in cross-connected Lanteno.Core.OwlObjects, to avoid
-    /// circular class loading - and subsequently, infinite loops within recursive algorithms.
-    /// </remarks>
-    public class DatabaseDatatypePropertyReference : DatabaseReference<OwlDatatypeProperty>
-    {
-        /// <summary>
-        /// Initialises a new instance of the Lanteno.Core.DatabaseDatatypePropertyReference class with the given database identifier.
-        /// </summary>
-        /// <param name="database">The database that the database reference will target.</param>
-        /// <param name="id">The unique database identifier of the datatype property referenced by this instance.</param>
-        public DatabaseDatatypePropertyReference(OntologyDatabase database, Int64 id) : base(database, id) { }
-
-        /// <summary>
-        /// Initialises a new instance of the Lanteno.Core.DatabaseDatatypePropertyReference class with the given typeUri.
-        /// </summary>
-        /// <param name="database">The database that the database reference will target.</param>
-        /// <param name="uri">The URI of the datatype property referenced by this instance.</param>
-        public DatabaseDatatypePropertyReference(OntologyDatabase database, String uri) : base(database, uri) { }
-
-        /// <summary>
-        /// Resolves the database reference, returning the strongly typed datatype property referenced by the identifier.
-        /// </summary>
-        /// <returns>The datatype property that is being referenced by this class.</returns>
-        public override OwlDatatypeProperty Resolve()
-        {
-            // A positive id takes priority; 0 or a negative id falls back to a lookup by URI.
-            if (id > 0)
-                return database.SelectDatatypePropertyById(id);
-            else
-                return database.SelectDatatypeProperty(uri);
-        }
-    }
 }

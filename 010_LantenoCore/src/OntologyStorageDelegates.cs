@@ -7,14 +7,11 @@ using System.Data.SqlClient;
 namespace Lanteno.Core
 {
     /// <summary>
-    /// Handler signatures for storage events: I/O completion, unresolved references, saving and
-    /// deletion.
+    /// Handler signatures for storage events: I/O completion, unresolved references and saving.
     /// </summary>
     public delegate void OntologyStorageIOOperationCompleteHandler(object sender, OntologyStorageIOOperationCompleteEventArgs e);
 
     public delegate void OntologyStorageUnresolvedOperationHandler(object sender, OntologyStorageUnresolvedOperationEventArgs e);
 
     public delegate void OntologyStorageSavingOperationHandler(object sender, OntologyStorageSavingOperationEventArgs e);
-
-    public delegate void OntologyStorageDeletedOperationHandler(object sender, OntologyStorageDeletedOperationEventArgs e);
 }
