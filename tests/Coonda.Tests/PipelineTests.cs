@@ -1,0 +1,85 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using soltelio.abstracts;
+using Xunit;
+
+namespace Coonda.Tests
+{
+	// Runs in an application domain whose base directory ends with a separator, as the site's does.
+	public class Chain : MarshalByRefObject, IStreamConsumer
+	{
+		public string pipe, output;
+
+		public void processStream(Stream stream, string pipeModel)
+		{
+			stream.Position = 0;
+			pipe = pipeModel;
+			output = new StreamReader(stream).ReadToEnd();
+		}
+
+		static HttpContext Context()
+		{
+			return new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "index.aspx", "", new StringWriter()));
+		}
+
+		// Joins the modules as coonda.executor.Executor does: generator -> transformer -> serializer -> consumer.
+		public string Run(Hashtable generatorConf, Hashtable transformerConf)
+		{
+			HttpContext context = Context();
+			Hashtable shared = new Hashtable();
+			AbstractGenerator gen = new TextFileGenerator.TextFileGenerator(context, generatorConf, shared);
+			AbstractTransformer tran = new XSLTTransformer.XSLTTransformer(context, transformerConf, shared);
+			AbstractSerializer ser = new XHTMLSerializer.XHTMLSerializer(context, new Hashtable(), shared);
+			gen.setConsumer(tran);
+			tran.setConsumer(ser);
+			ser.setConsumer(this, "textpipe");
+			gen.startProcessingData();
+			return pipe + ":" + output;
+		}
+	}
+
+	public class PipelineTests
+	{
+		static readonly Chain chain = (Chain)AppDomain.CreateDomain("pipeline", null,
+			new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/" })
+			.CreateInstanceAndUnwrap(typeof(Chain).Assembly.FullName, typeof(Chain).FullName);
+
+		internal static Hashtable Conf(string key, string value)
+		{
+			Hashtable conf = new Hashtable();
+			if (key != null) conf.Add(key, value);
+			return conf;
+		}
+
+		static string Run(Hashtable generatorConf, Hashtable transformerConf)
+		{
+			return chain.Run(generatorConf, transformerConf);
+		}
+
+		[Fact]
+		public void TextFileIsTransformedBySheetAndDelivered()
+		{
+			string result = Run(Conf("srcfile", "res/pipeline.txt"), Conf("xslt_sheet", "pipeline.xsl"));
+			Assert.StartsWith("textpipe:", result);
+			Assert.Contains("<p>Text &amp; more", result);
+		}
+
+		[Fact]
+		public void TransformerWithoutSheetDeliversEmptyDocument()
+		{
+			string result = Run(Conf("srcfile", "res/pipeline.txt"), Conf(null, null));
+			Assert.DoesNotContain("Text", result);
+			Assert.Contains("<null />", result);
+		}
+
+		[Fact]
+		public void MissingTextFileGivesEmptyContent()
+		{
+			string result = Run(Conf("srcfile", "res/none.txt"), Conf("xslt_sheet", "pipeline.xsl"));
+			Assert.Contains("<p />", result);
+		}
+	}
+}
