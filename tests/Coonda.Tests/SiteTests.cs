@@ -1,0 +1,74 @@
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Coonda.Tests
+{
+	// Runs against the site started by start.sh (nginx on 127.0.0.1:8080 in front of fastcgi-mono-server4).
+	public class SiteTests
+	{
+		internal const string Site = "http://127.0.0.1:8080/index.aspx";
+
+		internal static string Request(string query, CookieContainer cookies = null, string form = null)
+		{
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Site + query);
+			request.Proxy = null;
+			request.Timeout = 120000;
+			request.CookieContainer = cookies ?? new CookieContainer();
+			if (form != null)
+			{
+				byte[] body = Encoding.UTF8.GetBytes(form);
+				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
+				using (Stream s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+			}
+			using (WebResponse response = request.GetResponse())
+				return new StreamReader(response.GetResponseStream()).ReadToEnd();
+		}
+
+		// The JSON object of one widget, as Merger writes it into the layout.
+		internal static string Widget(string page, string id)
+		{
+			Match m = Regex.Match(page, "\\{\"id\": \"" + id + "\",.*?\"position\": \"[^\"]*\"\\}");
+			return m.Success ? m.Value : null;
+		}
+
+		[Fact]
+		public void MainPageShowsTransformedTextAtItsPosition()
+		{
+			string page = Request("?www=mainpage");
+			Assert.Contains("\"page_name\": \"mainpage\"", page);
+			string widget = Widget(page, "textpipe");
+			Assert.NotNull(widget);
+			Assert.Contains("<p class=\\\"text\\\">Welcome to Coonda: this text comes from a file in the site.", widget);
+			Assert.EndsWith("\"position\": \"main\"}", widget);
+			Assert.Contains("<div id=\"main\">", page);
+		}
+
+		[Fact]
+		public void MissingOrUnknownPageServesMainPage()
+		{
+			Assert.Contains("\"page_name\": \"mainpage\"", Request(""));
+			Assert.Contains("\"page_name\": \"mainpage\"", Request("?www=nosuchpage"));
+		}
+
+		[Fact]
+		public void PageWithoutHeaderTagsOrLoadEventsLeavesNoPlaceholders()
+		{
+			string page = Request("?www=mainpage");
+			Assert.Contains("<body onload=\"placeWidgets();\">", page);
+			Assert.DoesNotContain("{{", page);
+		}
+
+		[Fact]
+		public void DummyModulePipeYieldsNoWidgetAndRestRenders()
+		{
+			string page = Request("?www=dummypage");
+			Assert.Contains("\"page_name\": \"dummypage\"", page);
+			Assert.Null(Widget(page, "dummypipe"));
+			Assert.NotNull(Widget(page, "textpipe"));
+		}
+	}
+}
