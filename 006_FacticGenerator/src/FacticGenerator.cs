@@ -5,7 +5,6 @@ using System.Data;
 using System.IO;
 using System.Collections.Specialized;
 using Privavel.Factic;
-using Privavel.Factic.WFactoryObjects;
 using Privavel.Factic.SessionState;
 
 namespace FacticGenerator
