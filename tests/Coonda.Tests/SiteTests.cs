@@ -70,5 +70,25 @@ namespace Coonda.Tests
 			Assert.Null(Widget(page, "dummypipe"));
 			Assert.NotNull(Widget(page, "textpipe"));
 		}
+
+		// GoogleMapGenerator reaches the geocoder stand-in through web.config's defaultProxy.
+		[Fact]
+		public void MapPageCarriesScriptWithGazetteerCoordinatesAndMapDiv()
+		{
+			string page = Request("?www=mappage");
+			Assert.Contains("new GLatLng(48.1486,17.1077)", page.Substring(0, page.IndexOf("</head>")));
+			Assert.Contains("<body onload=\"placeWidgets();initialize()\">", page);
+			Assert.Contains("<div id=\\\"map_canvas\\\" style=\\\"height: 300px\\\"", Widget(page, "mappipe"));
+		}
+
+		[Fact]
+		public void UnknownPlaceAddsNoScriptAndLeavesWidgetEmpty()
+		{
+			string page = Request("?www=nowherepage");
+			Assert.DoesNotContain("GLatLng", page);
+			Assert.Contains("<body onload=\"placeWidgets();\">", page);
+			Assert.Contains("\"content\": \"<?xml version=\\\"1.0\\\" encoding=\\\"utf-8\\\"?>\" ,", Widget(page, "nowherepipe"));
+			Assert.NotNull(Widget(page, "textpipe"));
+		}
 	}
 }
