@@ -90,5 +90,23 @@ namespace Coonda.Tests
 			Assert.Contains("\"content\": \"<?xml version=\\\"1.0\\\" encoding=\\\"utf-8\\\"?>\" ,", Widget(page, "nowherepipe"));
 			Assert.NotNull(Widget(page, "textpipe"));
 		}
+
+		// FacticGenerator asks the SPARQL endpoint stand-in over the shipped job-offer data.
+		[Fact]
+		public void FacticPageShowsFacetsAndRestrictionLinkNarrowsOffers()
+		{
+			CookieContainer cookies = new CookieContainer();
+			string first = Widget(Request("?www=facticpage", cookies), "facticpipe");
+			int offers = Regex.Matches(first, "class=\\\\\"result\\\\\"").Count;
+			Match link = Regex.Match(first, "href=\\\\\"index.aspx(\\?www=facticpage[^\\\\]*)\\\\\">[^<]*<\\\\/a><span class=\\\\\"count\\\\\">\\((\\d+)\\)");
+			Assert.True(offers > 0 && link.Success, first);
+			Assert.Contains("<div class=\\\"facet\\\">", first);
+
+			string narrowed = Widget(Request(link.Groups[1].Value.Replace("&amp;", "&"), cookies), "facticpipe");
+			int left = Regex.Matches(narrowed, "class=\\\\\"result\\\\\"").Count;
+			Assert.True(left < offers, narrowed);
+			Assert.Equal(int.Parse(link.Groups[2].Value), left);
+			Assert.Contains("class=\\\"selected\\\"", narrowed);
+		}
 	}
 }

@@ -52,9 +52,9 @@ namespace soltelio.abstracts
 			// GetBuffer returns the whole internal buffer, including unused capacity past Length,
 			// so the decoded text can carry trailing NUL characters.
 			string s=System.Text.Encoding.UTF8.GetString(input.GetBuffer());
-			// Trailing NULs come from that unused capacity; without this trim they would appear in
-			// the returned string.
-			s = s.Trim(new char[]{'\0'}); //for strings with 0x0 at the end
+			// Trailing NULs come from that unused capacity, and a leading U+FEFF from a writer's UTF-8
+			// byte order mark, which GetString keeps; without this trim they would appear in the string.
+			s = s.Trim(new char[]{'\0', '\uFEFF'}); //for strings with 0x0 at the end or a BOM in front
 			s = s.Trim(); //all blank characters at the end
 			return s;
 		}
