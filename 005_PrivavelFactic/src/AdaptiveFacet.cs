@@ -22,4 +22,6 @@ namespace Privavel.Factic
         public abstract string PrepareRestrictionQuery(string prefix, IEnumerable<Restriction> selectedRestrictions);
         
     }
+
+    public interface IAdaptiveFacet : IFacet { }
 }

@@ -12,7 +12,6 @@ using Privavel.Factic.SessionState;
 using Privavel.Factic.ViewProcessor;
 using System.Collections.Specialized;
 using Privavel.Factic.Repository;
-using Privavel.Factic.Model;
 
 namespace Privavel.Factic
 {
@@ -245,7 +244,7 @@ namespace Privavel.Factic
 
         private void GenerateResponse(Stream outStream, SessionState.Session session, TableOverviewProcessor p)
         {
-            XmlTextWriter w = new XmlTextWriter(outStream, Encoding.UTF8);
+            XmlTextWriter w = new XmlTextWriter(outStream, new UTF8Encoding(false));
             w.Formatting = Formatting.Indented;
             w.Indentation = 1;
             w.IndentChar = '\t';

@@ -5,7 +5,6 @@ using SemWeb;
 using Privavel.Factic.SessionState;
 using Privavel.Factic.Facets;
 using Privavel.Factic.Repository;
-using Privavel.Factic.Model;
 
 namespace Privavel.Factic
 {

@@ -766,7 +766,7 @@ namespace Privavel.Factic.Repository
         {
             while (type != null)
             {
-                OwlReference<OwlClass> tmp = type.Parent;
+                IReference<OwlClass> tmp = type.Parent;
 
                 if (tmp == null)
                 {
