@@ -492,6 +492,16 @@ namespace Lanteno.Core
 
                         OwlClass cls = new OwlClass(name);
 
+                        // an empty element has no children to read
+                        if (reader.IsEmptyElement)
+                        {
+                            if (!suppressEvents)
+                                OnClassLoad(new ObjectLoadingEventArgs(cls));
+                            else if (loadSchema)
+                                currentOntology.Classes.Add(cls);
+                            continue;
+                        }
+
                         while (reader.Read())
                         {
                             if (reader.NodeType == XmlNodeType.Element)
@@ -774,7 +784,6 @@ namespace Lanteno.Core
 
                         if (reader.IsEmptyElement)
                         {
-                            objectProperty.Uri = value;
                             currentOntology.ObjectProperties.Add(objectProperty);
                             continue;
                         }
@@ -938,7 +947,6 @@ namespace Lanteno.Core
 
                         if (reader.IsEmptyElement)
                         {
-                            datatypeProperty.Uri = value;
                             currentOntology.DatatypeProperties.Add(datatypeProperty);
                             continue;
                         }
@@ -1174,7 +1182,7 @@ namespace Lanteno.Core
                                         }
                                     }
 
-                                    IReference<OwlClass> owlClassReference = new WeakReference<OwlClass>(o, (string.IsNullOrEmpty(uri2)) ? name4 : rdfType);
+                                    IReference<OwlClass> owlClassReference = new WeakReference<OwlClass>(o, name4);
                                     OwlInstance instance = new OwlInstance(owlClassReference,
                                         (string.IsNullOrEmpty(uri)) ? name2 : value);
 

@@ -59,6 +59,13 @@ namespace Lanteno.Core
 
             xmlWriter.WriteStartDocument();
 
+            // The namespace declarations and datatypes below are written as entity references,
+            // so the doctype declares one entity per namespace.
+            System.Text.StringBuilder entities = new System.Text.StringBuilder();
+            foreach (OwlNamespace ns in ontology.Namespaces)
+                entities.AppendLine(string.Format("\t<!ENTITY {0} \"{1}\" >", ns.Name, ns.BaseNamespace));
+            xmlWriter.WriteDocType("rdf:RDF", null, null, entities.ToString());
+
             xmlWriter.WriteStartElement("rdf", "RDF", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
 
             // Namespace declarations must be written before any child element, because attributes
@@ -78,22 +85,22 @@ namespace Lanteno.Core
             xmlWriter.WriteAttributeString("about", "http://www.w3.org/1999/02/22-rdf-syntax-ns#", string.Empty);
             xmlWriter.WriteEndElement();
 
-            foreach (OwlClass owlClass in ontology.Classes)
-                ExportClass(xmlWriter, owlClass);
+            foreach (IReference<OwlClass> owlClass in ontology.Classes)
+                ExportClass(xmlWriter, owlClass.Resolve());
 
-            foreach (OwlObjectProperty owlObjProp in ontology.ObjectProperties)
-                owlObjProp.ToXml(xmlWriter);
+            foreach (IReference<OwlObjectProperty> owlObjProp in ontology.ObjectProperties)
+                owlObjProp.Resolve().ToXml(xmlWriter);
 
-            foreach (OwlDatatypeProperty owlDataProp in ontology.DatatypeProperties)
-                owlDataProp.ToXml(xmlWriter);
+            foreach (IReference<OwlDatatypeProperty> owlDataProp in ontology.DatatypeProperties)
+                owlDataProp.Resolve().ToXml(xmlWriter);
 
             // The exporting and exported events fire only when instances are written. If
             // exportInstances is false, neither event is raised.
             if (exportInstances)
             {
                 OnInstancesExporting(new XmlExportStatusEventArgs(xmlWriter));
-                foreach (OwlInstance owlInstance in ontology.Instances)
-                    ExportInstance(xmlWriter, owlInstance);
+                foreach (IReference<OwlInstance> owlInstance in ontology.Instances)
+                    ExportInstance(xmlWriter, owlInstance.Resolve());
                 OnInstancesExported(new XmlExportStatusEventArgs(xmlWriter));
             }
 

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Lanteno.Core;
+using Xunit;
+
+namespace Lanteno.Tests
+{
+    public class OntologyTests
+    {
+        internal static string DataFile(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+        }
+
+        internal static Ontology BuildVehicles()
+        {
+            Ontology o = new Ontology();
+            o.BaseNamespace = "http://example.org/garage";
+            o.DefaultNamespace = "http://example.org/garage#";
+            OwlClass vehicle = new OwlClass("Vehicle", "Vehicle");
+            OwlClass car = new OwlClass("Car", vehicle);
+            OwlClass bike = new OwlClass("Bike", vehicle);
+            OwlClass part = new OwlClass("Part");
+            o.Classes.Add(vehicle);
+            o.Classes.Add(part);
+            vehicle.SetAllSubclassesDisjoint();
+
+            OwlObjectProperty hasPart = new OwlObjectProperty("hasPart");
+            hasPart.Domain.Add(vehicle);
+            hasPart.Range.Add(part);
+            o.ObjectProperties.Add(hasPart);
+            o.ObjectProperties.Add(hasPart.MakeInverse("partOf"));
+            OwlDatatypeProperty wheels = new OwlDatatypeProperty("hasWheels", OwlDatatypeProperty.Datatype.Int);
+            wheels.Domain.Add(vehicle);
+            wheels.IsFunctional = true;
+            o.DatatypeProperties.Add(wheels);
+            car.Restrictions.Add(new OwlCardinality(car, wheels, 4));
+
+            OwlInstance engine = o.Instances.CreateOrGet(part, "engine");
+            OwlInstance beetle = o.Instances.CreateOrGet(car, "beetle");
+            beetle.Label = "Beetle";
+            beetle.AddProperty(hasPart.MakeReference(engine));
+            beetle.AddProperty(wheels.MakeReference("4"));
+            return o;
+        }
+
+        [Fact]
+        public void BuildInMemoryAndResolveByUri()
+        {
+            Ontology o = BuildVehicles();
+
+            Assert.Equal(4, o.Classes.Count);
+            Assert.Same(o.Classes["Car"], o.ResolveUri("Car"));
+            Assert.Equal("Vehicle", o.Classes["Car"].Parent.Uri);
+            Assert.Equal("Car", o.Classes["Bike"].Disjoints[0].Uri);
+            Assert.IsType<OwlDatatypeProperty>(o.ResolveUri("hasWheels"));
+            Assert.Same(o.ObjectProperties["hasPart"], o.ObjectProperties["partOf"].Inverse);
+            Assert.Equal("Part", o.ObjectProperties["partOf"].Domain[0].Uri);
+            Assert.True(o.Contains("beetle"));
+            OwlInstance beetle = o.ResolveUri<OwlInstance>("beetle");
+            Assert.Equal("engine", beetle.Properties.Object["hasPart"][0].Referenced.Uri);
+            Assert.Equal("4", beetle.Properties.Datatype["hasWheels"][0].Value);
+            // the inverse reference is added on the target instance
+            Assert.Equal("beetle", o.Instances["engine"].Properties.Object["partOf"][0].Referenced.Uri);
+            Assert.Equal(4, ((OwlCardinality)o.Classes["Car"].Restrictions[0]).Cardinality);
+        }
+
+        [Fact]
+        public void LoaderLoadsFileWithEventsAndCancel()
+        {
+            OntologyLoader loader = new OntologyLoader();
+            List<string> loaded = new List<string>();
+            loader.ClassLoading += delegate(object s, ObjectLoadingEventArgs e) { e.Cancel = e.Object.Uri == "Bike"; };
+            loader.ClassLoaded += delegate(object s, ObjectLoadingEventArgs e) { loaded.Add(e.Object.Uri); };
+            loader.InstanceLoaded += delegate(object s, ObjectLoadingEventArgs e) { loaded.Add(e.Object.Uri); };
+            loader.Load(DataFile("vehicles.owl"));
+            Ontology o = loader.Ontology;
+
+            Assert.Contains("Bike", loaded);
+            Assert.Contains("beetle", loaded);
+            Assert.False(o.Classes.Contains("Bike"));
+            Assert.Equal("http://example.org/vehicles", o.BaseNamespace);
+            Assert.Equal(new[] { "Vehicle", "Car", "Automobile", "Part" }, Uris(o.Classes));
+            Assert.Equal("Vehicle", o.Classes["Car"].Parent.Uri);
+            Assert.True(o.ObjectProperties["partOf"].IsTransitive);
+            Assert.Same(o.ObjectProperties["partOf"], o.ObjectProperties["hasPart"].Inverse);
+            Assert.Equal(OwlDatatypeProperty.Datatype.Int, o.DatatypeProperties["hasWheels"].Range);
+            Assert.True(o.DatatypeProperties["hasWheels"].IsFunctional);
+            Assert.Same(o.DatatypeProperties["hasWheels"], o.Classes["Car"].Restrictions[0].PropertyReference.Resolve());
+            OwlInstance beetle = o.Instances["beetle"];
+            Assert.Same(o.Classes["Car"], beetle.Type.Resolve());
+            Assert.Equal("Kaefer", beetle.Properties.Datatype["name"][0].Value);
+            Assert.Same(o.Instances["engine"], beetle.Properties.Object["hasPart"][0].Referenced.Resolve());
+        }
+
+        [Fact]
+        public void LoaderKeysEveryObjectByLocalName()
+        {
+            Ontology o = Ontology.Load(DataFile("vehicles.owl"));
+
+            // an empty property element given by rdf:about
+            Assert.True(o.DatatypeProperties.Contains("color"));
+            Assert.Equal("red", o.Instances["beetle"].Properties.Datatype["color"][0].Value);
+            // an rdf:Description instance typed by a full URI
+            Assert.Same(o.Classes["Car"], o.Instances["herbie"].Type.Resolve());
+        }
+
+        [Fact]
+        public void OntologyLoadReadsStream()
+        {
+            using (Stream s = File.OpenRead(DataFile("vehicles.owl")))
+            {
+                Ontology o = Ontology.Load(s);
+                Assert.Equal(5, o.Classes.Count);
+                Assert.Equal(4, o.Instances.Count);
+                Assert.Equal("Bike", o.Instances["bmx"].Type.Uri);
+            }
+        }
+
+        [Fact]
+        public void ExportedOntologyLoadsBack()
+        {
+            Ontology o = BuildVehicles();
+            MemoryStream ms = new MemoryStream();
+            o.Save(ms);
+            Ontology back = Ontology.Load(new MemoryStream(ms.ToArray()));
+
+            Assert.Equal(Uris(o.Classes), Uris(back.Classes));
+            Assert.Equal(Uris(o.ObjectProperties), Uris(back.ObjectProperties));
+            Assert.Equal(Uris(o.DatatypeProperties), Uris(back.DatatypeProperties));
+            Assert.Equal(Uris(o.Instances), Uris(back.Instances));
+            Assert.Equal("Vehicle", back.Classes["Bike"].Parent.Uri);
+            Assert.Same(back.ObjectProperties["hasPart"], back.ObjectProperties["partOf"].Inverse);
+            Assert.Equal(OwlDatatypeProperty.Datatype.Int, back.DatatypeProperties["hasWheels"].Range);
+            OwlInstance beetle = back.Instances["beetle"];
+            Assert.Equal("Beetle", beetle.Label);
+            Assert.Equal("engine", beetle.Properties.Object["hasPart"][0].Referenced.Uri);
+            Assert.Equal("4", beetle.Properties.Datatype["hasWheels"][0].Value);
+        }
+
+        [Fact]
+        public void XmlOntologyExporterWritesLoadableDocument()
+        {
+            Ontology o = BuildVehicles();
+            MemoryStream ms = new MemoryStream();
+#pragma warning disable 612
+            XmlOntologyExporter exporter = new XmlOntologyExporter(ms);
+#pragma warning restore 612
+            exporter.ExportInstances = true;
+            exporter.Export(o);
+            Ontology back = Ontology.Load(new MemoryStream(ms.ToArray()));
+
+            Assert.Equal(Uris(o.Classes), Uris(back.Classes));
+            Assert.Equal(Uris(o.Instances), Uris(back.Instances));
+        }
+
+        [Fact]
+        public void HashUriFactoryMakesStableIds()
+        {
+            string id = UriFactory<string>.Default.GetUri("http://example.org/garage#beetle");
+            Assert.Equal(id, new HashUriFactory().GetUri("http://example.org/garage#beetle"));
+            Assert.StartsWith("ID", id);
+            Assert.NotEqual(id, UriFactory<string>.Default.GetUri("http://example.org/garage#bmx"));
+        }
+
+        internal static string[] Uris<T>(IEnumerable<IReference<T>> items) where T : IReferenceable
+        {
+            List<string> uris = new List<string>();
+            foreach (IReference<T> r in items)
+                uris.Add(r.Uri);
+            return uris.ToArray();
+        }
+    }
+}
