@@ -7,6 +7,8 @@ using System.Text;
 using System.Web;
 using System.Xml;
 using Privavel.Factic;
+using Privavel.Factic.Facets.ObjectFacets;
+using Privavel.Factic.Repository;
 using Privavel.Factic.SessionState;
 using Xunit;
 
@@ -97,6 +99,16 @@ namespace Factic.Tests
             XmlDocument carInSlovakia = Request(session, EventOf(Restriction(car, R + "World", "Slovakia")));
             Assert.Equal(new[] { "Java developer", "Project manager" }, ResultLabels(carInSlovakia));
             Assert.Equal(2, carInSlovakia.SelectNodes("/factic:response/factic:query/factic:selectedFacet", ns).Count);
+        }
+
+        [Fact]
+        public void EnumeratedHierarchyFacetTakesItsRestrictionsFromTheData()
+        {
+            EnumeratedHierarchyFacet facet = new EnumeratedHierarchyFacet(JO + "Benefit", new List<string> { JO + "hasBenefit", "http://www.w3.org/1999/02/22-rdf-syntax-ns#type" });
+            facet.ConstructFacet(new RepositoryFacade());
+
+            Assert.Equal(new[] { JO + "CarBenefit", JO + "EducationBenefit", JO + "MealBenefit" },
+                facet.RootRestriction.restrictions.Cast<ObjectRestriction>().Select(r => r.LowerValue).OrderBy(u => u));
         }
 
         [Fact]

@@ -90,18 +90,17 @@ namespace Privavel.Factic.Repository
         }
 
         /// <summary>
-        /// The facade takes the property first, while the providers take the resource URI first.
-        /// The arguments are swapped on purpose to match the providers.
+        /// The facade and the providers both take the property first, then the resource URI.
         /// </summary>
         internal List<string> GetDirectResourcesAssociatedVia(string transitivePropertyURI, string uri)
         {
             if (useRiskoDB)
             {
-                return riskoDB.GetDirectResourcesAssociatedVia(uri, transitivePropertyURI);
+                return riskoDB.GetDirectResourcesAssociatedVia(transitivePropertyURI, uri);
             }
             else
             {
-                return GetProvider("JobOffer").GetDirectResourcesAssociatedVia(uri, transitivePropertyURI);
+                return GetProvider("JobOffer").GetDirectResourcesAssociatedVia(transitivePropertyURI, uri);
             }
         }
     }

@@ -706,7 +706,7 @@ namespace Privavel.Factic.Repository
             #region ObjectProperty
 
             // For instance subjects, only transitive object properties are followed, and only one
-            // step: the direct references are returned.
+            // step: the instances referring to this one through the property are returned.
             OwlObjectProperty objProp = ontology.ObjectProperties[propertyLocalName];
             if (objProp == null || !objProp.IsTransitive)
             {
@@ -719,12 +719,10 @@ namespace Privavel.Factic.Repository
 
             if (instance2 != null)
             {
-                OwlObjectPropertyReference[] references = instance2.Properties.Object[propertyLocalName];
-
-                for (int i = 0; i < references.Length; i++)
-                {
-                    resources.Add(references[i].Referenced.Uri);
-                }
+                Dictionary<string, Dictionary<string, OwlInstance>> referencing;
+                Dictionary<string, OwlInstance> sources;
+                if (instancePropertyIndexDeep.TryGetValue(propertyLocalName, out referencing) && referencing.TryGetValue(typeLocalName, out sources))
+                    resources.AddRange(sources.Keys);
                 return resources;
 
             }
@@ -838,9 +836,9 @@ namespace Privavel.Factic.Repository
                         // A type matches when it is the selected class itself or has it as an
                         // ancestor in superTypeHierarchyIndex. This means Initialize must have run
                         // before any faceted query.
-                        if (superTypeHierarchyIndex.TryGetValue(instance.Type.Uri, out superTypes))
+                        if (superTypeHierarchyIndex.TryGetValue(instance.Type.Uri, out superTypes) && superTypes.ContainsKey(uri))
                         {
-                            return superTypes.ContainsKey(uri);
+                            return true;
                         }
                     }
                 }
@@ -861,7 +859,7 @@ namespace Privavel.Factic.Repository
                             // reached there is compared against the selected restrictions.
                             if (level < facetState.Facet.PropertyURIs.Count - 1)
                             {
-                                return CheckFacet(facetState, level + 1, nextInstance);
+                                if (CheckFacet(facetState, level + 1, nextInstance)) return true;
                             }
                             else
                             { //we reached the max depth and check only against the selected restrictions.

@@ -75,7 +75,7 @@ namespace Privavel.Factic.Facets.ObjectFacets
         {
             // The transitive property comes from the facet parameters; a missing key throws
             // KeyNotFoundException.
-            List<string> restrictionURIs = repository.GetDirectResourcesAssociatedVia(rangeURI, this.Parameters[Core.settings.transitivePropertyKey]);
+            List<string> restrictionURIs = repository.GetDirectResourcesAssociatedVia(this.Parameters[Core.settings.transitivePropertyKey], rangeURI);
 
             foreach (string restrictionURI in restrictionURIs)
             {
