@@ -76,9 +76,7 @@ namespace SemWeb
 
         private static string Resolve(XmlElement e, string reference)
         {
-            string baseUri = e.BaseURI;
-            XmlAttribute xmlBase = e.SelectSingleNode("ancestor-or-self::*[@xml:base][1]/@xml:base") as XmlAttribute;
-            if (xmlBase != null) baseUri = xmlBase.Value;
+            string baseUri = Inherited(e, "base") ?? e.BaseURI;
             if (string.IsNullOrEmpty(baseUri)) return reference;
             if (reference.StartsWith("#")) return baseUri.Split('#')[0] + reference;
             return new Uri(new Uri(baseUri), reference).AbsoluteUri;
@@ -122,8 +120,17 @@ namespace SemWeb
 
         private static string Language(XmlElement e)
         {
-            XmlAttribute lang = e.SelectSingleNode("ancestor-or-self::*[@xml:lang][1]/@xml:lang") as XmlAttribute;
-            return lang == null || lang.Value == "" ? null : lang.Value;
+            string lang = Inherited(e, "lang");
+            return lang == "" ? null : lang;
+        }
+
+        /// <summary>The value of xml:base or xml:lang on the element or its nearest ancestor.</summary>
+        private static string Inherited(XmlElement e, string name)
+        {
+            for (XmlElement n = e; n != null; n = n.ParentNode as XmlElement)
+                if (n.HasAttribute(name, "http://www.w3.org/XML/1998/namespace"))
+                    return n.GetAttribute(name, "http://www.w3.org/XML/1998/namespace");
+            return null;
         }
 
         private void ReadProperty(XmlElement e, Entity subject)
