@@ -7,14 +7,17 @@ here="$(cd "$(dirname "$0")" && pwd)"
 root="$(cd "$here/../.." && pwd)"
 port=8890
 
-answers() { curl -s -o /dev/null --max-time 2 "http://127.0.0.1:$port/"; }
+answers() {
+    timeout 2 bash -c "exec 3<>/dev/tcp/127.0.0.1/$port && printf 'GET / HTTP/1.0\r\n\r\n' >&3 && head -c 15 <&3 | grep -q ' 200'" 2>/dev/null
+}
 
 if answers; then
     echo "HTTP stand-ins already answer on 127.0.0.1:$port"
     exit 0
 fi
 
-dotnet build "$here/HttpStandins.csproj" -c Release -v q -nologo >/dev/null
+dotnet build "$here/HttpStandins.csproj" -c Release -v q -nologo >>/tmp/coonda-http.log 2>&1 \
+    || { tail -20 /tmp/coonda-http.log >&2; exit 1; }
 setsid nohup dotnet "$here/bin/Release/net10.0/HttpStandins.dll" \
     "$root/db/factic/joboffers.ttl" "$root/db/geocoder/gazetteer.txt" "$port" \
     >>/tmp/coonda-http.log 2>&1 < /dev/null &
