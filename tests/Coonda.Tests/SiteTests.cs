@@ -108,5 +108,46 @@ namespace Coonda.Tests
 			Assert.Equal(int.Parse(link.Groups[2].Value), left);
 			Assert.Contains("class=\\\"selected\\\"", narrowed);
 		}
+
+		// Login goes through coonda.Authorizator against the Coonda database (SQL Server stand-in); seed user demo/demo.
+		[Fact]
+		public void LoginShowsPrivatePipeAndLogoutEndsIt()
+		{
+			CookieContainer cookies = new CookieContainer();
+			string page = Request("?www=mainpage", cookies, "auth_login=demo&auth_pass=demo");
+			Assert.Contains("\"user_id\": \"demo\"", page);
+			Assert.Contains("Members only", Widget(page, "privatepipe"));
+			Assert.NotNull(Widget(Request("?www=mainpage", cookies), "privatepipe"));
+
+			page = Request("?www=mainpage&auth_logout=1", cookies);
+			Assert.Contains("\"user_id\": \"\"", page);
+			Assert.Null(Widget(page, "privatepipe"));
+		}
+
+		[Fact]
+		public void WrongPasswordLeavesVisitorAnonymous()
+		{
+			string page = Request("?www=mainpage", null, "auth_login=demo&auth_pass=wrong");
+			Assert.Contains("\"user_id\": \"\"", page);
+			Assert.Null(Widget(page, "privatepipe"));
+			Assert.NotNull(Widget(page, "textpipe"));
+		}
+
+		[Fact]
+		public void LoginProcessorShowsUserIdAndLogin()
+		{
+			Assert.Contains("user_id\\\">0<\\/span>: <span class=\\\"user_login\\\" \\/>", Widget(Request("?www=mainpage"), "loginpipe"));
+			string widget = Widget(Request("?www=mainpage", null, "auth_login=demo&auth_pass=demo"), "loginpipe");
+			Assert.Contains("user_id\\\">1<\\/span>: <span class=\\\"user_login\\\">demo<\\/span>", widget);
+		}
+
+		[Fact]
+		public void SqlProcessorShowsRowsAndStaysEmptyWithoutServer()
+		{
+			string page = Request("?www=sqlpage");
+			string rows = Widget(page, "sqlpipe");
+			Assert.Contains("<ResultSet name=\\\"pipes\\\"><Row><Field name=\\\"PipeID\\\" value=\\\"1\\\" \\/><Field name=\\\"PipeSystemName\\\" value=\\\"privatepipe\\\" \\/><\\/Row>", rows);
+			Assert.DoesNotContain("ResultSet", Widget(page, "sqlnoserverpipe"));
+		}
 	}
 }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="sk.dordelix.coonda.Application.Global" %>
