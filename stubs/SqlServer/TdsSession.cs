@@ -584,8 +584,7 @@ namespace SqlServerStandIn
 
         void BulkLoad(byte[] payload, TdsWriter w)
         {
-            string table = bulkTable;
-            bulkTable = null;
+            string table = bulkTable; // kept: a copy in batches may send several loads after one INSERT BULK
             if (table == null)
             {
                 Error(w, 4801, "Bulk load data arrived without an INSERT BULK statement before it.");

@@ -3,7 +3,8 @@
 # data dir on 127.0.0.1:3306 (databases coonda and lanteno, user coonda/coonda, the
 # schemas from db/*.sql) and the TDS listener on 127.0.0.1:1433 that hands every
 # statement on to it. Safe to run again; `start.sh reload` drops and reloads both
-# databases from db/*.sql.
+# databases from db/*.sql (done anyway when a file changed since it was loaded);
+# `start.sh restart` rebuilds and restarts the TDS listener.
 set -euo pipefail
 
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/../.." && pwd)"
@@ -11,8 +12,17 @@ DATADIR=/tmp/coonda-mariadb
 SOCK=/tmp/coonda-mariadb.sock
 MARIADB_LOG=/tmp/coonda-mariadb.log
 LOG=/tmp/coonda-sqlserver.log
+LOADED=/tmp/coonda-mariadb-loaded
+PIDFILE=/tmp/coonda-sqlserver.pid
 RELOAD=0
-[ "${1:-}" = reload ] && RELOAD=1
+RESTART=0
+for arg in "$@"; do
+  case "$arg" in
+    reload) RELOAD=1 ;;
+    restart) RESTART=1 ;;
+    *) echo "usage: start.sh [reload] [restart]" >&2; exit 2 ;;
+  esac
+done
 
 log() { echo "[start.sh] $*" | tee -a "$LOG"; }
 
@@ -55,21 +65,25 @@ GRANT SELECT ON mysql.proc TO 'coonda'@'127.0.0.1';
 GRANT SELECT ON mysql.proc TO 'coonda'@'localhost';
 FLUSH PRIVILEGES;"
 
+# A database is (re)loaded from db/<name>.sql when it is missing, when that file changed since
+# it was last loaded, or on `reload`.
+mkdir -p "$LOADED"
 for db in coonda lanteno; do
   file="$ROOT/db/$db.sql"
   exists=$(sql -N -e "SELECT COUNT(*) FROM information_schema.SCHEMATA WHERE SCHEMA_NAME='$db'")
-  objects=$(sql -N -e "SELECT (SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA='$db')
-    + (SELECT COUNT(*) FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA='$db')")
-  if [ "$RELOAD" = 1 ] || [ "$exists" = 0 ] || { [ "$objects" = 0 ] && [ -f "$file" ]; }; then
+  sum=none
+  [ -f "$file" ] && sum=$(sha256sum "$file" | cut -d' ' -f1)
+  if [ "$RELOAD" = 1 ] || [ "$exists" = 0 ] || [ "$sum" != "$(cat "$LOADED/$db" 2>/dev/null || echo none)" ]; then
     sql -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\` CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;"
     if [ -f "$file" ]; then
       log "loading $file into $db"
-      sql "$db" < "$file"
+      sql "$db" < "$file" || { rm -f "$LOADED/$db"; log "loading $file failed"; exit 1; }
     else
       log "no $file: $db left empty"
     fi
+    echo "$sum" > "$LOADED/$db"
   else
-    log "database $db kept (run with 'reload' to load $file anew)"
+    log "database $db is up to date with ${file#$ROOT/}"
   fi
 done
 
@@ -77,6 +91,11 @@ CSPROJ="$ROOT/stubs/SqlServer/SqlServer.csproj"
 if [ ! -f "$CSPROJ" ]; then
   log "no $CSPROJ: TDS listener not started"
   exit 0
+fi
+if [ "$RESTART" = 1 ] && [ -f "$PIDFILE" ]; then
+  kill "$(cat "$PIDFILE")" 2>/dev/null || true
+  for i in $(seq 1 20); do port_open 1433 || break; sleep 0.25; done
+  rm -f "$PIDFILE"
 fi
 if port_open 1433; then
   log "something already listens on 127.0.0.1:1433"
@@ -86,6 +105,7 @@ log "building the TDS listener"
 dotnet build -c Release -nologo -v q "$CSPROJ" >>"$LOG" 2>&1 || { log "build failed, see $LOG"; exit 1; }
 log "starting the TDS listener"
 setsid nohup dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServer.dll" </dev/null >>"$LOG" 2>&1 &
+echo $! > "$PIDFILE"
 for i in $(seq 1 60); do port_open 1433 && break; sleep 0.5; done
 port_open 1433 || { log "TDS listener did not come up, see $LOG"; exit 1; }
 log "TDS listener on 127.0.0.1:1433"
