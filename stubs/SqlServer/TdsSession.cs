@@ -145,22 +145,34 @@ namespace SqlServerStandIn
         {
             if (db != null && (m.Status & 0x18) != 0) ResetSession();
             TdsWriter w = new TdsWriter();
-            switch (m.Type)
+            try
             {
-                case 0x12: PreLogin(w); break;
-                case 0x10: if (!Login(m.Payload, w)) { Send(w); return false; } break;
-                case 0x01: Batch(m.Payload, w); break;
-                case 0x03: Rpc(m.Payload, w); break;
-                case 0x07: BulkLoad(m.Payload, w); break;
-                case 0x06: w.Done(TdsWriter.DoneAttn, 0, 0); break;
-                case 0x0E: TransactionManager(m.Payload, w); break;
-                default:
-                    Error(w, 0, "The stand-in does not support TDS message type " + m.Type + ".", 16);
-                    w.Done(TdsWriter.DoneError, 0, 0);
-                    break;
+                switch (m.Type)
+                {
+                    case 0x12: PreLogin(w); break;
+                    case 0x10: if (!Login(m.Payload, w)) { Send(w); return false; } break;
+                    case 0x01: Batch(m.Payload, w); break;
+                    case 0x03: Rpc(m.Payload, w); break;
+                    case 0x07: BulkLoad(m.Payload, w); break;
+                    case 0x06: w.Done(TdsWriter.DoneAttn, 0, 0); break;
+                    case 0x0E: TransactionManager(m.Payload, w); break;
+                    default:
+                        Error(w, 0, "The stand-in does not support TDS message type " + m.Type + ".", 16);
+                        w.Done(TdsWriter.DoneError, 0, 0);
+                        break;
+                }
+            }
+            catch (Exception e) when (!(e is IOException) && db != null)
+            {
+                // anything else that went wrong ends this request with an error, not the connection
+                Program.Log("[" + spid + "] request failed: " + e);
+                w = new TdsWriter();
+                Error(w, 50000, "The stand-in could not handle the request: " + e.Message);
+                w.Done(TdsWriter.DoneError, 0, 0);
             }
             Send(w);
-            return true;
+            // a lost MariaDB connection ends the client's connection too
+            return db == null || db.State == System.Data.ConnectionState.Open;
         }
 
         void Error(TdsWriter w, int number, string message, byte cls = 16, string proc = "")
@@ -365,6 +377,8 @@ namespace SqlServerStandIn
                 DbColumn c = schema[i];
                 Type t = reader.GetFieldType(i);
                 TypeInfo ti = TypeInfo.ForClrType(t, c.ColumnSize ?? -1, c.NumericPrecision ?? 38, c.NumericScale ?? 0);
+                if (t == typeof(ulong) && "BIT".Equals(c.DataTypeName, StringComparison.OrdinalIgnoreCase))
+                    ti = c.ColumnSize == 1 ? TypeInfo.BitN() : TypeInfo.IntN(8); // BIT(1) is SQL Server's bit
                 // always nullable: the client reads a value of a column not flagged nullable as the fixed-length type (no length byte)
                 ushort flags = 0x01;
                 if (c.IsAutoIncrement == true) flags |= 0x10;
