@@ -9,7 +9,7 @@ namespace SqlServerStandIn
     {
         static readonly Regex DboPrefix = new Regex(@"(?<![\w`@#$.])`?dbo`?\.(?=[`\w])", RegexOptions.IgnoreCase);
         static readonly Regex EmptySchema = new Regex(@"(?<=[`\w])\.\.(?=[`\w])");
-        static readonly Regex SessionSets = new Regex(@"\bSET\s+(NOCOUNT|ANSI_\w+|ARITHABORT|NUMERIC_ROUNDABORT|QUOTED_IDENTIFIER|CONCAT_NULL_YIELDS_NULL|XACT_ABORT|IMPLICIT_TRANSACTIONS|CURSOR_CLOSE_ON_COMMIT|FMTONLY|NO_BROWSETABLE|TEXTSIZE\s+-?\d+|DATEFIRST\s+\d+|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|DEADLOCK_PRIORITY\s+\w+|LOCK_TIMEOUT\s+-?\d+)(\s+(ON|OFF))?\s*;?", RegexOptions.IgnoreCase);
+        static readonly Regex SessionSets = new Regex(@"\bSET\s+((NOCOUNT|ANSI_\w+|ARITHABORT|NUMERIC_ROUNDABORT|QUOTED_IDENTIFIER|CONCAT_NULL_YIELDS_NULL|XACT_ABORT|IMPLICIT_TRANSACTIONS|CURSOR_CLOSE_ON_COMMIT|FMTONLY|NO_BROWSETABLE)\s+(ON|OFF)|(TEXTSIZE|LOCK_TIMEOUT)\s+-?\d+|(DATEFIRST|DATEFORMAT|LANGUAGE|DEADLOCK_PRIORITY)\s+\w+)\s*;?", RegexOptions.IgnoreCase);
         static readonly Regex BeginTran = new Regex(@"\bBEGIN\s+TRAN(SACTION)?\b(\s+\w+)?", RegexOptions.IgnoreCase);
         static readonly Regex CommitTran = new Regex(@"\b(COMMIT|ROLLBACK)\s+TRAN(SACTION)?\b(\s+(?!;)\w+)?", RegexOptions.IgnoreCase);
         static readonly Regex Functions = new Regex(@"\b(GETDATE|SCOPE_IDENTITY|NEWID|ISNULL|LEN)\s*\(", RegexOptions.IgnoreCase);
@@ -80,7 +80,7 @@ namespace SqlServerStandIn
             if (top.Success && result.TrimEnd().TrimEnd(';').IndexOf(';') < 0)
             {
                 string n = top.Groups[4].Success ? top.Groups[4].Value : top.Groups[5].Value;
-                result = top.Groups[1].Value + result.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + n;
+                result = top.Groups[1].Value + result.Substring(top.Length).TrimEnd().TrimEnd(';') + "\nLIMIT " + n;
             }
             return result;
         }

@@ -54,6 +54,9 @@ else
   log "MariaDB answers on 127.0.0.1:3306"
 fi
 
+lctn=$(sql -N -e "SELECT @@lower_case_table_names")
+[ "$lctn" = 1 ] || log "warning: this MariaDB compares table names case-sensitively (lower_case_table_names=$lctn); T-SQL code expects otherwise"
+
 sql -e "
 CREATE USER IF NOT EXISTS 'coonda'@'127.0.0.1' IDENTIFIED BY 'coonda';
 CREATE USER IF NOT EXISTS 'coonda'@'localhost' IDENTIFIED BY 'coonda';
