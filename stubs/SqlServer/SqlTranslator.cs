@@ -8,7 +8,7 @@ namespace SqlServerStandIn
     public static class SqlTranslator
     {
         static readonly Regex DboPrefix = new Regex(@"(?<![\w`@#$.])`?dbo`?\.(?=[`\w])", RegexOptions.IgnoreCase);
-        static readonly Regex EmptySchema = new Regex(@"(?<=[`\w])\.\.(?=[`\w])");
+        static readonly Regex EmptySchema = new Regex(@"(?<=[`\w])\.(`?dbo`?)?\.(?=[`\w])", RegexOptions.IgnoreCase);
         static readonly Regex SessionSets = new Regex(@"\bSET\s+((NOCOUNT|ANSI_\w+|ARITHABORT|NUMERIC_ROUNDABORT|QUOTED_IDENTIFIER|CONCAT_NULL_YIELDS_NULL|XACT_ABORT|IMPLICIT_TRANSACTIONS|CURSOR_CLOSE_ON_COMMIT|FMTONLY|NO_BROWSETABLE)\s+(ON|OFF)|(TEXTSIZE|LOCK_TIMEOUT)\s+-?\d+|(DATEFIRST|DATEFORMAT|LANGUAGE|DEADLOCK_PRIORITY)\s+\w+)\s*;?", RegexOptions.IgnoreCase);
         static readonly Regex BeginTran = new Regex(@"\bBEGIN\s+TRAN(SACTION)?\b(\s+\w+)?", RegexOptions.IgnoreCase);
         static readonly Regex CommitTran = new Regex(@"\b(COMMIT|ROLLBACK)\s+TRAN(SACTION)?\b(\s+(?!;)\w+)?", RegexOptions.IgnoreCase);
