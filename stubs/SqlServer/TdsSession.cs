@@ -479,21 +479,23 @@ namespace SqlServerStandIn
             string name = SqlTranslator.LastPart(call.Name);
             string routine = null;
             List<ProcParam> formal = new List<ProcParam>();
-            using (MySqlCommand c = new MySqlCommand("SELECT ROUTINE_NAME FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE'", db, transaction))
+            using (MySqlCommand c = new MySqlCommand("SELECT r.ROUTINE_NAME, p.PARAMETER_NAME, p.PARAMETER_MODE FROM information_schema.ROUTINES r " +
+                "LEFT JOIN information_schema.PARAMETERS p ON p.SPECIFIC_SCHEMA = r.ROUTINE_SCHEMA AND p.SPECIFIC_NAME = r.SPECIFIC_NAME " +
+                "AND p.ROUTINE_TYPE = 'PROCEDURE' AND p.ORDINAL_POSITION > 0 " +
+                "WHERE r.ROUTINE_SCHEMA = DATABASE() AND r.ROUTINE_NAME = @n AND r.ROUTINE_TYPE = 'PROCEDURE' ORDER BY p.ORDINAL_POSITION", db, transaction))
             {
                 c.Parameters.AddWithValue("@n", name);
-                routine = c.ExecuteScalar() as string;
+                using (MySqlDataReader rd = c.ExecuteReader())
+                    while (rd.Read())
+                    {
+                        routine = rd.GetString(0);
+                        if (!rd.IsDBNull(1)) formal.Add(new ProcParam { Name = rd.GetString(1), Mode = rd.GetString(2) });
+                    }
             }
             if (routine == null)
             {
                 Error(w, 2812, "Could not find stored procedure '" + name + "'.");
                 return false;
-            }
-            using (MySqlCommand c = new MySqlCommand("SELECT PARAMETER_NAME, PARAMETER_MODE FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() AND SPECIFIC_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE' AND ORDINAL_POSITION > 0 ORDER BY ORDINAL_POSITION", db, transaction))
-            {
-                c.Parameters.AddWithValue("@n", routine);
-                using (MySqlDataReader rd = c.ExecuteReader())
-                    while (rd.Read()) formal.Add(new ProcParam { Name = rd.GetString(0), Mode = rd.GetString(1) });
             }
             // the caller's parameters by formal position: by name (without '@', any case), unnamed ones by their place
             RpcParam[] actual = new RpcParam[formal.Count];
