@@ -82,8 +82,8 @@ namespace sk.dordelix.coonda.Data.Coonda
 
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iConfigID", obj.ConfigID));
-            inParams.Add(new SqlParameter("@iConfigParamSystemName", obj.ParamSystemName));
-            inParams.Add(new SqlParameter("@iConfigParamValue", obj.ParamValue));
+            inParams.Add(new SqlParameter("@iParamSystemName", obj.ParamSystemName));
+            inParams.Add(new SqlParameter("@iParamValue", obj.ParamValue));
             inParams.Add(new SqlParameter("@iOperatorID", obj.OperatorID));
             
             // No identity output, because the key is the ConfigID and name pair supplied by the

@@ -27,7 +27,6 @@ namespace sk.dordelix.coonda.Objects.Coonda
 
         /// <summary>
         /// A non-empty name triggers Load whatever LoadFromDB says; a null name throws on Length.
-        /// The blank path clears ConfigID to 0 as well.
         /// </summary>
         public ConfigParam(int ConfigID, string ParamSystemName, bool LoadFromDB)
         {
@@ -42,7 +41,6 @@ namespace sk.dordelix.coonda.Objects.Coonda
 
             m_ParamSystemName = "";
             m_ParamValue = "";
-            m_ConfigID = 0;
 			m_OperatorID = CoondaApplication.Current.User.UserID;
         }
 

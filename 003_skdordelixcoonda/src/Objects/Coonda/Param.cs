@@ -26,7 +26,6 @@ namespace sk.dordelix.coonda.Objects.Coonda
 
         /// <summary>
         /// Loading is chosen by a non-empty name, not by ModuleID. A null name throws on Length.
-        /// The blank path also resets ModuleID to 0.
         /// </summary>
         public Param(int ModuleID, string ParamSystemName, bool LoadFromDB)
         {
@@ -41,7 +40,6 @@ namespace sk.dordelix.coonda.Objects.Coonda
 
             m_ParamSystemName = "";
             m_ParamValue = "";
-            m_ModuleID = 0;
 			m_OperatorID = CoondaApplication.Current.User.UserID;
         }
 

@@ -98,16 +98,11 @@ namespace sk.dordelix.coonda.Objects.UserSystem
             this.Copy(dt, this);
         }
 
-        /// <summary>
-        /// After the insert, GroupID is overwritten with the returned identity before ReturnValue
-        /// is checked, so a failed insert still changes GroupID.
-        /// </summary>
         public void Save()
         {
             SPReturn ret = null;
             
             ret = PositionData.Insert(this);
-            this.GroupID = ret.ReturnIdentity;
 
 
             if (ret.ReturnValue != 1) throw new Exception(ret.ReturnMessage);
