@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
+using System.Web;
 using sk.dordelix.coonda;
 using sk.dordelix.coonda.Application;
 using sk.dordelix.coonda.Data.Coonda;
@@ -329,9 +331,14 @@ namespace Admin.Tests
 		[Fact]
 		public void HashIsThePasswordTheEngineLoginCompares()
 		{
-			DataTable seed = CoondaApplication.ExecuteSelect(CoondaApplication.DB, "SELECT Password FROM us_tUser WHERE UserID = 1");
+			// Outside a request the library works on the static connection; the query is the engine's login.
+			HttpContext.Current = null;
+			CoondaApplication._DB = r.DB;
+			SqlCommand login = new SqlCommand("SELECT UserID FROM us_tUser WHERE (Login = @Login AND Password = @Password)", CoondaApplication.DB);
+			login.Parameters.AddWithValue("@Login", "demo");
+			login.Parameters.AddWithValue("@Password", Functions.Hash("demo"));
+			Assert.Equal(1, (int)login.ExecuteScalar());
 			Assert.Equal("FE01CE2A7FBAC8FAFAED7C982A04E229", Functions.Hash("demo"));
-			Assert.Equal(Functions.Hash("demo"), (string)seed.Rows[0]["Password"]);
 		}
 	}
 }

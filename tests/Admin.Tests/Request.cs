@@ -74,6 +74,7 @@ namespace Admin.Tests
 			{
 				DB.Close();
 				HttpContext.Current = null;
+				CoondaApplication._DB = null;
 			}
 		}
 	}
