@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.IO;
+using System.Xml;
 
 namespace Privavel.Factic.Properties
 {
@@ -7,7 +10,8 @@ namespace Privavel.Factic.Properties
     /// The settings are read from the applicationSettings section of the AppDomain's configuration
     /// file (web.config, or a host's app config), falling back to the defaults. Mono's
     /// LocalFileSettingsProvider looks only in the entry assembly's config, which a web
-    /// application does not have.
+    /// application does not have, and Mono's web configuration fails on a ClientSettingsSection
+    /// asked for a second time, so the file is read as XML.
     /// </summary>
     [SettingsProvider(typeof(ApplicationConfigSettingsProvider))]
     internal sealed partial class Settings
@@ -25,13 +29,15 @@ namespace Privavel.Factic.Properties
 
         public override SettingsPropertyValueCollection GetPropertyValues(SettingsContext context, SettingsPropertyCollection properties)
         {
-            ClientSettingsSection section = ConfigurationManager.GetSection("applicationSettings/" + context["GroupName"]) as ClientSettingsSection;
+            XmlDocument config = new XmlDocument();
+            string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            if (File.Exists(file)) config.Load(file);
             SettingsPropertyValueCollection values = new SettingsPropertyValueCollection();
             foreach (SettingsProperty property in properties)
             {
                 SettingsPropertyValue value = new SettingsPropertyValue(property);
-                SettingElement element = section == null ? null : section.Settings.Get(property.Name);
-                if (element != null) value.SerializedValue = element.Value.ValueXml.InnerText;
+                XmlNode element = config.SelectSingleNode("/configuration/applicationSettings/" + context["GroupName"] + "/setting[@name='" + property.Name + "']/value");
+                if (element != null) value.SerializedValue = element.InnerText;
                 values.Add(value);
             }
             return values;
