@@ -519,10 +519,11 @@ namespace Lanteno.Core
             // and written first under B.
             while (instances.Read())
             {
-                // Columns: 0 is the instance URI, 1 the type reference, 2 the label.
-                String iuri = instances.GetString(0);
-                String tref = instances.GetString(1);
-                String label = instances.GetString(2);
+                // Columns: 0 is the instance id, 1 the instance URI, 2 the type reference (NULL for
+                // none), 3 the label (NULL for none).
+                String iuri = instances.GetString(1);
+                String tref = instances.IsDBNull(2) ? null : instances.GetString(2);
+                String label = instances.IsDBNull(3) ? null : instances.GetString(3);
 
                 // A null or empty type reference gives owl:Thing; otherwise the reference is used
                 // verbatim as the element name.
@@ -533,15 +534,15 @@ namespace Lanteno.Core
                 if (!String.IsNullOrEmpty(label))
                     writer.WriteElementString("label", "http://www.w3.org/2000/01/rdf-schema#", label);
 
-                // A row read ahead during the previous instance is written into this one before
-                // any further reads. Its URI is not compared with iuri.
-                if (objectData != null)
+                // A row read ahead is written into the instance it belongs to; while it waits for
+                // a later instance, no further rows are read.
+                if (objectData != null && objectData[2] == iuri)
                 {
                     ExportObjectProperty(writer, objectData[0], objectData[1]);
                     objectData = null;
                 }
 
-                if (datatypeData != null)
+                if (datatypeData != null && datatypeData[2] == iuri)
                 {
                     ExportDatatypeProperty(writer, datatypeData[0], datatypeData[1]);
                     datatypeData = null;
@@ -549,12 +550,12 @@ namespace Lanteno.Core
 
                 // Rows are written while they belong to this instance. The first row for another
                 // URI is held in objectData and ends the loop.
-                while (allInstanceObjectProperties.Read())
+                while (objectData == null && allInstanceObjectProperties.Read())
                 {
                     String face = allInstanceObjectProperties.GetString(0);
                     if (face != iuri)
                     {
-                        objectData = new String[2] { allInstanceObjectProperties.GetString(1), allInstanceObjectProperties.GetString(2) };
+                        objectData = new String[3] { allInstanceObjectProperties.GetString(1), allInstanceObjectProperties.GetString(2), face };
                         break;
                     }
 
@@ -562,12 +563,12 @@ namespace Lanteno.Core
                 }
 
                 // The same read-ahead as above, for datatype property rows.
-                while (allInstanceDatatypeProperties.Read())
+                while (datatypeData == null && allInstanceDatatypeProperties.Read())
                 {
                     String face = allInstanceDatatypeProperties.GetString(0);
                     if (face != iuri)
                     {
-                        datatypeData = new String[2] { allInstanceDatatypeProperties.GetString(1), allInstanceDatatypeProperties.GetString(2) };
+                        datatypeData = new String[3] { allInstanceDatatypeProperties.GetString(1), allInstanceDatatypeProperties.GetString(2), face };
                         break;
                     }
 

@@ -344,8 +344,7 @@ namespace Lanteno.Core {
 		}
 
 		/// <summary>
-		/// Records that the two classes are disjoint, matching them by identifier. The id that
-		/// comes back is written onto the disjoint argument.
+		/// Records that the two classes are disjoint, matching them by identifier.
 		/// </summary>
 		public void InsertTypeDisjoint(OwlClass owlClass, OwlClass disjoint) {
 			SqlCommand insertDisjointCommand = new SqlCommand("InsertTypeDisjoint", OpenSqlConnection());
@@ -358,12 +357,10 @@ namespace Lanteno.Core {
 			insertDisjointCommand.CommandType = CommandType.StoredProcedure;
 			insertDisjointCommand.ExecuteNonQuery();
 			insertDisjointCommand.Connection.Close();
-			disjoint.ID = (long)idParameter.Value;
 		}
 
 		/// <summary>
-		/// Records that the two classes are equivalent, matching them by identifier. The id that
-		/// comes back is written onto the equivalent argument.
+		/// Records that the two classes are equivalent, matching them by identifier.
 		/// </summary>
 		public void InsertTypeEquivalent(OwlClass owlClass, OwlClass equivalent) {
 			SqlCommand insertEquivalentCommand = new SqlCommand("InsertTypeEquivalent", OpenSqlConnection());
@@ -376,7 +373,6 @@ namespace Lanteno.Core {
 			insertEquivalentCommand.CommandType = CommandType.StoredProcedure;
 			insertEquivalentCommand.ExecuteNonQuery();
 			insertEquivalentCommand.Connection.Close();
-			equivalent.ID = (long)idParameter.Value;
 		}
 
 		//ObjectProperty
@@ -760,7 +756,7 @@ namespace Lanteno.Core {
 		private OwlInstance SelectInstance(DataRow row) {
 			long instanceId = (long)row["InstanceID"];
 			string instanceUri = (string)row["Uri"];
-			IReference<OwlClass> type = row["Type"] != DBNull.Value ? new DatabaseTypeReference(this, (long)row["TypeID"]) : null;
+			IReference<OwlClass> type = row["Type"] != DBNull.Value ? new DatabaseTypeReference(this, (string)row["Type"]) : null;
 
 			OwlInstance instance = new OwlInstance(type, instanceUri);
 			instance.ID = instanceId;
@@ -772,8 +768,7 @@ namespace Lanteno.Core {
 
 			OwlObjectPropertyReference[] objectProperties = SelectInstanceObjectProperties(instanceUri);
 			for ( int i = 0; i < objectProperties.Length; i++ ) {
-				// The references built from ids are replaced by new ones created from their
-				// identifiers. The Uri of each id-based reference is read first.
+				// The references are replaced by new ones created from their identifiers.
 				objectProperties[i].PropertyReference = new DatabaseObjectPropertyReference(this, objectProperties[i].PropertyReference.Uri);
 				objectProperties[i].Referenced = new DatabaseInstanceReference(this, objectProperties[i].Referenced.Uri);
 				instance.Properties.Add(objectProperties[i]);
@@ -808,7 +803,7 @@ namespace Lanteno.Core {
 			DataRow propRow = dataSet.Tables[0].Rows[0];
 
 			long instanceId = (long)propRow["InstanceID"];
-			IReference<OwlClass> type = propRow["Type"] != DBNull.Value ? new DatabaseTypeReference(this, (long)propRow["TypeID"]) : null;
+			IReference<OwlClass> type = propRow["Type"] != DBNull.Value ? new DatabaseTypeReference(this, (string)propRow["Type"]) : null;
 
 			// The identifier passed in is used as the instance's identifier; the Uri column is not
 			// read.
@@ -896,8 +891,8 @@ namespace Lanteno.Core {
 			for ( int i = 0; i < propositions.Length; i++ ) {
 				DataRow row = propositionTable.Rows[i];
 				propositions[i] = new OwlObjectPropertyReference(
-					new DatabaseObjectPropertyReference(this, (long)row["PropertyID"]),
-					new DatabaseInstanceReference(this, (long)row["InstanceID"]));
+					new DatabaseObjectPropertyReference(this, (string)row["PropertyUri"]),
+					new DatabaseInstanceReference(this, (string)row["InstanceUri"]));
 				propositions[i].ID = (long)row["ID"];
 			}
 			return propositions;
@@ -957,7 +952,7 @@ namespace Lanteno.Core {
 			for ( int i = 0; i < propositions.Length; i++ ) {
 				DataRow row = propositionTable.Rows[i];
 				propositions[i] = new OwlDatatypePropertyReference(
-					new DatabaseDatatypePropertyReference(this, (long)row["PropertyID"]),
+					new DatabaseDatatypePropertyReference(this, (string)row["PropertyUri"]),
 					(string)row["Value"]);
 				propositions[i].ID = (long)row["ID"];
 			}

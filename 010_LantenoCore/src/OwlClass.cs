@@ -261,11 +261,12 @@ namespace Lanteno.Core
 
                 // When the parent lives in another ontology, the resource is written as an entity
                 // reference to a matching namespace name, or otherwise as that ontology's base
-                // namespace, followed by ResourceUri. Both classes need an Ontology here.
+                // namespace, followed by ResourceUri. Both classes need an Ontology here unless they
+                // share one.
                 writer.WriteStartAttribute("resource", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
                 if (parentClass != null)
                 {
-                    if (parentClass.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
+                    if (parentClass.Ontology != this.Ontology && parentClass.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
                     {
                         OwlNamespace ns = this.Ontology.Namespaces.GetByValue(parentClass.Ontology.DefaultNamespace);
 
@@ -294,7 +295,7 @@ namespace Lanteno.Core
                 writer.WriteStartAttribute("resource", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
                 if (disjointClass != null) 
                 {
-                    if (disjointClass.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
+                    if (disjointClass.Ontology != this.Ontology && disjointClass.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
                     {
                         OwlNamespace ns = this.Ontology.Namespaces.GetByValue(disjointClass.Ontology.DefaultNamespace);
 
@@ -321,7 +322,7 @@ namespace Lanteno.Core
                 writer.WriteStartAttribute("resource", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
                 if (equivalentClass != null)
                 {
-                    if (equivalentClass.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
+                    if (equivalentClass.Ontology != this.Ontology && equivalentClass.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
                     {
                         OwlNamespace ns = this.Ontology.Namespaces.GetByValue(equivalentClass.Ontology.DefaultNamespace);
 

@@ -69,13 +69,13 @@ namespace Lanteno.Core
 			// For a class from an ontology with another base namespace, the prefix is found by
 			// that ontology's default namespace and falls back to its base namespace, e.g. "ex"
 			// and "Person" give "ex:Person". Both the class and this instance must have an
-			// ontology here.
+			// ontology here unless they share one.
 			string elt = type != null ? type.Uri : "owl:Thing";
 			if (type != null)
 			{
 				OwlClass oc = type.Resolve();
 				if (oc != null)
-					if (oc.Ontology.BaseNamespace != this.Ontology.BaseNamespace)
+					if (oc.Ontology != this.Ontology && oc.Ontology.BaseNamespace != this.Ontology.BaseNamespace)
 					{
 						OwlNamespace onsp = this.Ontology.Namespaces.GetByValue(oc.Ontology.DefaultNamespace);
 						elt = (onsp != null ? onsp.Name : oc.Ontology.BaseNamespace) + ":" + oc.Uri;

@@ -75,7 +75,7 @@ namespace Lanteno.Core
                     // A class from another ontology is prefixed with that ontology's entity when
                     // this ontology declares a namespace for it, and with its base namespace
                     // otherwise.
-                    if (c.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
+                    if (c.Ontology != this.Ontology && c.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
                     {
                         OwlNamespace ns = this.Ontology.Namespaces.GetByValue(c.Ontology.DefaultNamespace);
                         if (ns != null)
@@ -105,7 +105,7 @@ namespace Lanteno.Core
                     writer.WriteStartAttribute("about","http://www.w3.org/1999/02/22-rdf-syntax-ns#");
                     if (c != null)
                     {
-                        if (c.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
+                        if (c.Ontology != this.Ontology && c.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
                         {
                             OwlNamespace ns = this.Ontology.Namespaces.GetByValue(c.Ontology.DefaultNamespace);
                             if (ns != null)
@@ -153,7 +153,7 @@ namespace Lanteno.Core
                 writer.WriteStartAttribute("resource","http://www.w3.org/1999/02/22-rdf-syntax-ns#");
                 if (prop != null)
                 {
-                    if (prop.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
+                    if (prop.Ontology != this.Ontology && prop.Ontology.DefaultNamespace != this.Ontology.DefaultNamespace)
                     {
                         OwlNamespace ns = this.Ontology.Namespaces.GetByValue(prop.Ontology.DefaultNamespace);
                         if (ns != null)

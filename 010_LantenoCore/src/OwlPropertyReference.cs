@@ -119,7 +119,7 @@ namespace Lanteno.Core
             if (parent != null)
             {
                 T ourProperty = Property;
-                if (parent.Ontology.DefaultNamespace != ourProperty.Ontology.DefaultNamespace)
+                if (parent.Ontology != ourProperty.Ontology && parent.Ontology.DefaultNamespace != ourProperty.Ontology.DefaultNamespace)
                 {
                     OwlNamespace ns = parent.Ontology.Namespaces.GetByValue(ourProperty.Ontology.DefaultNamespace);
                     // The prefix is either the namespace name or the base namespace, for example
