@@ -508,7 +508,7 @@ namespace Lanteno.Core
                             {
                                 if (reader.LocalName == "label")
                                 {
-                                    cls.Label = reader.ReadElementString();
+                                    cls.Label = reader.ReadString();
                                 }
                                 // owl:Class/rdfs:subClassOf
                                 else if (reader.LocalName == "subClassOf")
@@ -629,19 +629,19 @@ namespace Lanteno.Core
                                                         // owl:Class/rdfs:subClassOf/owl:Restriction/owl:cardinality
                                                         else if (reader.Name == "owl:cardinality")
                                                         {
-                                                            int cardinality = int.Parse(reader.ReadElementString());
+                                                            int cardinality = int.Parse(reader.ReadString());
                                                             restriction = new OwlCardinality(classReference, propertyReference, cardinality);
                                                         }
                                                         // owl:Class/rdfs:subClassOf/owl:Restriction/owl:minCardinality
                                                         else if (reader.Name == "owl:minCardinality")
                                                         {
-                                                            int cardinality = int.Parse(reader.ReadElementString());
+                                                            int cardinality = int.Parse(reader.ReadString());
                                                             restriction = new OwlMinCardinality(classReference, propertyReference, cardinality);
                                                         }
                                                         // owl:Class/rdfs:subClassOf/owl:Restriction/owl:maxCardinality
                                                         else if (reader.Name == "owl:maxCardinality")
                                                         {
-                                                            int cardinality = int.Parse(reader.ReadElementString());
+                                                            int cardinality = int.Parse(reader.ReadString());
                                                             restriction = new OwlMaxCardinality(classReference, propertyReference, cardinality);
                                                         }
                                                         else
@@ -801,7 +801,7 @@ namespace Lanteno.Core
                                 // owl:ObjectProperty/rdfs:label
                                 if (reader.LocalName == "label")
                                 {
-                                    objectProperty.Label = reader.ReadElementString();
+                                    objectProperty.Label = reader.ReadString();
                                 }
                                 // owl:ObjectProperty/rdfs:domain
                                 else if (reader.Name == "rdfs:domain")
@@ -958,7 +958,7 @@ namespace Lanteno.Core
                                 // owl:DatatypeProperty/rdfs:label
                                 if (reader.LocalName == "label")
                                 {
-                                    datatypeProperty.Label = reader.ReadElementString();
+                                    datatypeProperty.Label = reader.ReadString();
                                 }
                                 // owl:DatatypeProperty/rdfs:domain
                                 else if (reader.Name == "rdfs:domain")
@@ -1097,7 +1097,7 @@ namespace Lanteno.Core
                                     }
                                 }
 
-                                string tokenValue = (reader.IsEmptyElement) ? string.Empty : reader.ReadElementString();
+                                string tokenValue = (reader.IsEmptyElement) ? string.Empty : reader.ReadString();
                                 token.Value = tokenValue;
                                 tokenList.Add(token);
                             }
@@ -1241,7 +1241,7 @@ namespace Lanteno.Core
                             {
                                 if (reader.LocalName == "label")
                                 {
-                                    instance.Label = reader.ReadElementString();
+                                    instance.Label = reader.ReadString();
                                 }
                                 else
                                 {
@@ -1285,7 +1285,7 @@ namespace Lanteno.Core
                                         }
                                         else if (ontology3.DatatypeProperties.Contains(propertyElement))
                                         {
-                                            string propertyValue = reader.ReadElementString();
+                                            string propertyValue = reader.ReadString();
 
                                             OwlDatatypeProperty datatypeProperty = ontology3.DatatypeProperties[propertyElement];
                                             OwlDatatypePropertyReference datatypePropertyReference = new OwlDatatypePropertyReference(

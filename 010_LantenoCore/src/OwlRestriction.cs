@@ -67,7 +67,7 @@ namespace Lanteno.Core
                 if (ns != null)
                     writer.WriteEntityRef(ns.Name);
                 else
-                    writer.WriteString(owlProp.Ontology.DefaultNamespace);
+                    writer.WriteString(owlProp.Ontology.BaseNamespace);
             }
             writer.WriteString(owlProp.ResourceUri);
             writer.WriteEndAttribute();

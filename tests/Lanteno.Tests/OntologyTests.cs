@@ -108,6 +108,30 @@ namespace Lanteno.Tests
         }
 
         [Fact]
+        public void LoaderReadsUnindentedFile()
+        {
+            string owl = "<?xml version=\"1.0\"?><rdf:RDF xmlns=\"http://example.org/c#\" xml:base=\"http://example.org/c\""
+                + " xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:rdfs=\"http://www.w3.org/2000/01/rdf-schema#\""
+                + " xmlns:owl=\"http://www.w3.org/2002/07/owl#\">"
+                + "<owl:Class rdf:ID=\"Vehicle\"><rdfs:label>Vehicle</rdfs:label></owl:Class>"
+                + "<owl:Class rdf:ID=\"Car\"><rdfs:label>Car</rdfs:label><rdfs:subClassOf rdf:resource=\"#Vehicle\"/>"
+                + "<rdfs:subClassOf><owl:Restriction><owl:onProperty rdf:resource=\"#wheels\"/>"
+                + "<owl:cardinality>4</owl:cardinality></owl:Restriction></rdfs:subClassOf></owl:Class>"
+                + "<owl:DatatypeProperty rdf:ID=\"wheels\"><rdfs:label>wheels</rdfs:label><rdfs:domain rdf:resource=\"#Vehicle\"/></owl:DatatypeProperty>"
+                + "<Car rdf:ID=\"beetle\"><rdfs:label>Beetle</rdfs:label><wheels>4</wheels></Car>"
+                + "<Car rdf:ID=\"mini\"><wheels>4</wheels><rdfs:label>Mini</rdfs:label></Car></rdf:RDF>";
+            Ontology o = Ontology.Load(new MemoryStream(Encoding.UTF8.GetBytes(owl)));
+
+            Assert.Equal(new[] { "Vehicle", "Car" }, Uris(o.Classes));
+            Assert.Equal("Vehicle", o.Classes["Car"].Parent.Uri);
+            Assert.Equal(1, o.Classes["Car"].Restrictions.Count);
+            Assert.Equal("Vehicle", o.DatatypeProperties["wheels"].Domain[0].Uri);
+            Assert.Equal(new[] { "beetle", "mini" }, Uris(o.Instances));
+            Assert.Equal("4", o.Instances["beetle"].Properties.Datatype["wheels"][0].Value);
+            Assert.Equal("Mini", o.Instances["mini"].Label);
+        }
+
+        [Fact]
         public void OntologyLoadReadsStream()
         {
             using (Stream s = File.OpenRead(DataFile("vehicles.owl")))
@@ -138,6 +162,23 @@ namespace Lanteno.Tests
             Assert.Equal("Beetle", beetle.Label);
             Assert.Equal("engine", beetle.Properties.Object["hasPart"][0].Referenced.Uri);
             Assert.Equal("4", beetle.Properties.Datatype["hasWheels"][0].Value);
+        }
+
+        [Fact]
+        public void ExportWritesRestrictionOnPropertyOfAnotherOntology()
+        {
+            Ontology other = new Ontology();
+            other.BaseNamespace = "http://example.org/other";
+            other.DefaultNamespace = "http://example.org/other#";
+            OwlDatatypeProperty size = new OwlDatatypeProperty("size");
+            other.DatatypeProperties.Add(size);
+            Ontology o = BuildVehicles();
+            o.Classes["Part"].Restrictions.Add(new OwlMaxCardinality(o.Classes["Part"], size, 1));
+            MemoryStream ms = new MemoryStream();
+            o.Export(ms);
+            Ontology back = Ontology.Load(new MemoryStream(ms.ToArray()));
+
+            Assert.Equal("size", back.Classes["Part"].Restrictions[0].PropertyReference.Uri);
         }
 
         [Fact]
