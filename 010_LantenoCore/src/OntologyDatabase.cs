@@ -901,7 +901,7 @@ namespace Lanteno.Core {
 		public SqlDataReader SelectAllInstanceObjectProperties() {
 			SqlCommand selectCommand = new SqlCommand("SelectAllInstanceObjectProperties", OpenSqlConnection());
 			selectCommand.CommandType = CommandType.StoredProcedure;
-			return selectCommand.ExecuteReader();
+			return selectCommand.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		/// <summary>
@@ -962,7 +962,7 @@ namespace Lanteno.Core {
 		public SqlDataReader SelectAllInstanceDatatypeProperties() {
 			SqlCommand selectCommand = new SqlCommand("SelectAllInstanceDatatypeProperties", OpenSqlConnection());
 			selectCommand.CommandType = CommandType.StoredProcedure;
-			return selectCommand.ExecuteReader();
+			return selectCommand.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		/// <summary>

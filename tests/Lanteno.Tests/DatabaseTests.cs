@@ -174,5 +174,16 @@ namespace Lanteno.Tests
             Assert.Equal(0, back.Instances["bmx"].Properties.Count);
             Assert.Equal("Herbie", back.Instances["herbie"].Properties.Datatype["name"][0].Value);
         }
+    
+        [Fact]
+        public void RepeatedHybridExportsReturnTheirConnections()
+        {
+            EmptyDatabase();
+            // a pool of its own (another connection string), at most 10 connections
+            OntologyDatabase db = new OntologyDatabase(ConnectionString + ";Max Pool Size=10;Connect Timeout=3");
+            HybridStorage storage = new HybridStorage(LoadSchema(), db, false);
+            for (int i = 0; i < 12; i++)
+                storage.Save(new MemoryStream());
+        }
     }
 }
