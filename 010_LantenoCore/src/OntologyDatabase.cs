@@ -768,10 +768,12 @@ namespace Lanteno.Core {
 
 			OwlObjectPropertyReference[] objectProperties = SelectInstanceObjectProperties(instanceUri);
 			for ( int i = 0; i < objectProperties.Length; i++ ) {
-				// The references are replaced by new ones created from their identifiers.
+				// The references are replaced by new ones created from their identifiers. Stored
+				// values are added without inverses: loading a referenced instance to add one would
+				// load its own values in turn, without end when two instances refer to each other.
 				objectProperties[i].PropertyReference = new DatabaseObjectPropertyReference(this, objectProperties[i].PropertyReference.Uri);
 				objectProperties[i].Referenced = new DatabaseInstanceReference(this, objectProperties[i].Referenced.Uri);
-				instance.Properties.Add(objectProperties[i]);
+				instance.Properties.Add(objectProperties[i], false);
 			}
 
 			OwlDatatypePropertyReference[] datatypeProperties = SelectInstanceDatatypeProperties(instanceUri);

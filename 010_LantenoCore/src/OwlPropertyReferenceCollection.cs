@@ -190,7 +190,7 @@ namespace Lanteno.Core
         /// parent has no ontology. Note that parent is dereferenced here before the null check
         /// further down.
         /// </summary>
-        protected void Add(OwlObjectPropertyReference propRef, bool addInverse)
+        protected internal void Add(OwlObjectPropertyReference propRef, bool addInverse)
         {
             Ontology.Optimization optimizations = parent.Ontology != null ? parent.Ontology.Optimizations : Ontology.GlobalOptimizations;
 

@@ -93,6 +93,19 @@ namespace Lanteno.Tests
         }
 
         [Fact]
+        public void InstancesReferringToEachOtherReadBack()
+        {
+            OntologyDatabase db = EmptyDatabase();
+            DatabaseOntologyExporter exporter = new DatabaseOntologyExporter(db);
+            exporter.ExportInstances = true;
+            // beetle hasPart engine, and the inverse engine partOf beetle
+            exporter.Export(OntologyTests.BuildVehicles());
+
+            Assert.Equal("engine", db.SelectInstance("beetle").Properties.Object["hasPart"][0].Referenced.Uri);
+            Assert.Equal("beetle", db.SelectInstance("engine").Properties.Object["partOf"][0].Referenced.Uri);
+        }
+
+        [Fact]
         public void DatabaseStorageBacksAnOntology()
         {
             OntologyDatabase db = EmptyDatabase();
@@ -129,9 +142,12 @@ namespace Lanteno.Tests
 
             o.Instances.Remove("beetle");
             o.DatatypeProperties.Remove("hasWheels");
+            o.Classes.Remove("Car");
             Assert.False(o.Instances.Contains("beetle"));
             Assert.False(o.DatatypeProperties.Contains("hasWheels"));
-            Assert.Equal(new[] { "beetle", "hasWheels" }, deleted.ToArray());
+            Assert.False(o.Classes.Contains("Car"));
+            Assert.True(o.Classes.Contains("Vehicle"));
+            Assert.Equal(new[] { "beetle", "hasWheels", "Car" }, deleted.ToArray());
         }
 
         [Fact]
