@@ -782,17 +782,21 @@ namespace Lanteno.Core
 
                         OwlObjectProperty objectProperty = new OwlObjectProperty(name);
 
-                        if (reader.IsEmptyElement)
-                        {
-                            currentOntology.ObjectProperties.Add(objectProperty);
-                            continue;
-                        }
-                        else if (reader.Name == "owl:InverseFunctionalProperty")
+                        if (reader.Name == "owl:InverseFunctionalProperty")
                             objectProperty.IsInverseFunctional = true;
                         else if (reader.Name == "owl:SymmetricProperty")
                             objectProperty.IsSymmetric = true;
                         else if (reader.Name == "owl:TransitiveProperty")
                             objectProperty.IsTransitive = true;
+
+                        if (reader.IsEmptyElement)
+                        {
+                            if (!suppressEvents)
+                                OnObjectPropertyLoad(new ObjectLoadingEventArgs(objectProperty));
+                            else if (loadSchema)
+                                currentOntology.ObjectProperties.Add(objectProperty);
+                            continue;
+                        }
 
                         while (reader.Read())
                         {
@@ -947,7 +951,10 @@ namespace Lanteno.Core
 
                         if (reader.IsEmptyElement)
                         {
-                            currentOntology.DatatypeProperties.Add(datatypeProperty);
+                            if (!suppressEvents)
+                                OnDatatypePropertyLoad(new ObjectLoadingEventArgs(datatypeProperty));
+                            else if (loadSchema)
+                                currentOntology.DatatypeProperties.Add(datatypeProperty);
                             continue;
                         }
 

@@ -73,6 +73,7 @@ namespace Lanteno.Tests
             OntologyLoader loader = new OntologyLoader();
             List<string> loaded = new List<string>();
             loader.ClassLoading += delegate(object s, ObjectLoadingEventArgs e) { e.Cancel = e.Object.Uri == "Bike"; };
+            loader.ObjectPropertyLoading += delegate(object s, ObjectLoadingEventArgs e) { e.Cancel = e.Object.Uri == "near"; };
             loader.ClassLoaded += delegate(object s, ObjectLoadingEventArgs e) { loaded.Add(e.Object.Uri); };
             loader.InstanceLoaded += delegate(object s, ObjectLoadingEventArgs e) { loaded.Add(e.Object.Uri); };
             loader.Load(DataFile("vehicles.owl"));
@@ -81,6 +82,7 @@ namespace Lanteno.Tests
             Assert.Contains("Bike", loaded);
             Assert.Contains("beetle", loaded);
             Assert.False(o.Classes.Contains("Bike"));
+            Assert.False(o.ObjectProperties.Contains("near"));
             Assert.Equal("http://example.org/vehicles", o.BaseNamespace);
             Assert.Equal(new[] { "Vehicle", "Car", "Automobile", "Part" }, Uris(o.Classes));
             Assert.Equal("Vehicle", o.Classes["Car"].Parent.Uri);
@@ -102,6 +104,7 @@ namespace Lanteno.Tests
 
             // an empty property element given by rdf:about
             Assert.True(o.DatatypeProperties.Contains("color"));
+            Assert.True(o.ObjectProperties["near"].IsSymmetric);
             Assert.Equal("red", o.Instances["beetle"].Properties.Datatype["color"][0].Value);
             // an rdf:Description instance typed by a full URI
             Assert.Same(o.Classes["Car"], o.Instances["herbie"].Type.Resolve());
