@@ -106,6 +106,27 @@ namespace Lanteno.Tests
         }
 
         [Fact]
+        public void ExporterStoresImportedOntology()
+        {
+            OntologyDatabase db = EmptyDatabase();
+            string vehicles = new Uri(OntologyTests.DataFile("vehicles.owl")).AbsoluteUri;
+            string owl = "<?xml version=\"1.0\"?>\n<rdf:RDF xmlns=\"http://example.org/garage#\" xml:base=\"http://example.org/garage\""
+                + " xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:rdfs=\"http://www.w3.org/2000/01/rdf-schema#\""
+                + " xmlns:owl=\"http://www.w3.org/2002/07/owl#\">\n"
+                + "<owl:Ontology rdf:about=\"\">\n<owl:imports rdf:resource=\"" + vehicles + "\"/>\n</owl:Ontology>\n"
+                + "<owl:Class rdf:ID=\"Garage\"/>\n</rdf:RDF>";
+            Ontology o = Ontology.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(owl)));
+            new DatabaseOntologyExporter(db).Export(o);
+
+            Ontology stored = db.SelectOntology("http://example.org/garage", false);
+            Assert.Equal(vehicles, new List<OwlNamespace>(stored.Imports)[0].Value);
+            Assert.NotNull(db.SelectOntology("http://example.org/vehicles", false));
+            Assert.Equal(OntologyDatabase.ResolveFromUriResult.Type, db.ResolveFromUri("Garage"));
+            Assert.Equal("Vehicle", db.SelectType("Car").Parent.Resolve().Uri);
+            Assert.Equal(OntologyDatabase.ResolveFromUriResult.Unresolved, db.ResolveFromUri("beetle"));
+        }
+
+        [Fact]
         public void DatabaseStorageBacksAnOntology()
         {
             OntologyDatabase db = EmptyDatabase();
