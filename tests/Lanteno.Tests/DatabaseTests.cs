@@ -9,7 +9,7 @@ namespace Lanteno.Tests
 {
     /// <summary>
     /// Runs against database lanteno (db/lanteno.sql) through the SQL Server stand-in; start it with
-    /// bash stubs/SqlServer/start.sh. The tests of this class share the database and run in order.
+    /// bash stubs/SqlServer/start.sh. The tests of this class share the database and run one at a time.
     /// </summary>
     public class DatabaseTests
     {
