@@ -244,7 +244,7 @@ namespace Privavel.Factic
 
         private void GenerateResponse(Stream outStream, SessionState.Session session, TableOverviewProcessor p)
         {
-            XmlTextWriter w = new XmlTextWriter(outStream, new UTF8Encoding(false));
+            XmlTextWriter w = new XmlTextWriter(outStream, Encoding.UTF8);
             w.Formatting = Formatting.Indented;
             w.Indentation = 1;
             w.IndentChar = '\t';

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Web;
 using System.Xml;
 using Privavel.Factic;
@@ -41,14 +40,14 @@ namespace Factic.Tests
             ns.AddNamespace("factic", "http://factic.example#");
         }
 
-        /// <summary>Runs a request the way FacticGenerator does and reads the answer as the text
-        /// it hands on to the next module.</summary>
+        /// <summary>Runs a request the way FacticGenerator does and reads the XML it answers.</summary>
         private XmlDocument Request(Session session, NameValueCollection parameters)
         {
             MemoryStream stream = new MemoryStream();
             core.ProcessRequest(stream, session, parameters);
             XmlDocument response = new XmlDocument();
-            response.LoadXml(Encoding.UTF8.GetString(stream.ToArray()).Trim());
+            stream.Position = 0;
+            response.Load(stream);
             return response;
         }
 
