@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 ROOT=$PWD
 dotnet build Coonda.sln -nologo -v q
 bash stubs/SqlServer/start.sh
-[ -f stubs/HttpStandins/start.sh ] && bash stubs/HttpStandins/start.sh
+bash stubs/HttpStandins/start.sh
 
 pkill -f fastcgi-mono-server4 || true
 mkdir -p /tmp/coonda-eventlog
