@@ -13,12 +13,7 @@ namespace Org.System.Xml.Sax
 		public T Source { get; private set; }
 	}
 
-	public interface IAttributes
-	{
-		int Length { get; }
-		string GetQName(int index);
-		string GetValue(int index);
-	}
+	public interface IAttributes { }
 
 	public interface IContentHandler
 	{
@@ -50,7 +45,6 @@ namespace Org.System.Xml.Sax.Helpers
 
 namespace AElfred
 {
-	using System.Collections.Generic;
 	using Org.System.Xml.Sax;
 
 	public class SaxDriver
@@ -83,7 +77,7 @@ namespace AElfred
 					case XmlNodeType.Element:
 						string uri = reader.NamespaceURI, local = reader.LocalName, qName = reader.Name;
 						bool empty = reader.IsEmptyElement;
-						handler.StartElement(uri, local, qName, new Attributes(reader));
+						handler.StartElement(uri, local, qName, null);
 						if (empty) handler.EndElement(uri, local, qName);
 						break;
 					case XmlNodeType.EndElement:
@@ -99,23 +93,6 @@ namespace AElfred
 				}
 			}
 			handler.EndDocument();
-		}
-
-		class Attributes : IAttributes
-		{
-			readonly List<KeyValuePair<string, string>> items = new List<KeyValuePair<string, string>>();
-
-			public Attributes(XmlReader reader)
-			{
-				if (!reader.MoveToFirstAttribute()) return;
-				do items.Add(new KeyValuePair<string, string>(reader.Name, reader.Value));
-				while (reader.MoveToNextAttribute());
-				reader.MoveToElement();
-			}
-
-			public int Length { get { return items.Count; } }
-			public string GetQName(int index) { return items[index].Key; }
-			public string GetValue(int index) { return items[index].Value; }
 		}
 	}
 }
