@@ -9,16 +9,12 @@ namespace SemWeb.Query
     /// an unbound variable has a null value.</summary>
     public class VariableBindings
     {
-        private readonly Variable[] variables;
         private readonly Resource[] values;
 
-        public VariableBindings(Variable[] variables, Resource[] values)
+        public VariableBindings(Resource[] values)
         {
-            this.variables = variables;
             this.values = values;
         }
-
-        public IList<Variable> Variables { get { return variables; } }
 
         public IList<Resource> Values { get { return values; } }
 
@@ -29,11 +25,8 @@ namespace SemWeb.Query
     /// until Add answers false, then Finished.</summary>
     public abstract class QueryResultSink
     {
-        private Variable[] variables;
-
         public virtual void Init(Variable[] variables)
         {
-            this.variables = variables;
         }
 
         public abstract bool Add(VariableBindings result);

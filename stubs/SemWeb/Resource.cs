@@ -20,37 +20,23 @@ namespace SemWeb
         }
 
         public override string Uri { get { return uri; } }
-
-        public override string ToString()
-        {
-            return uri == null ? "_:" : "<" + uri + ">";
-        }
     }
 
     public class Literal : Resource
     {
         private readonly string value;
         private readonly string language;
-        private readonly string dataType;
 
-        public Literal(string value, string language, string dataType)
+        public Literal(string value, string language)
         {
             this.value = value;
             this.language = language;
-            this.dataType = dataType;
         }
 
         public string Value { get { return value; } }
 
         /// <summary>The language tag, or null for an untagged literal.</summary>
         public string Language { get { return language; } }
-
-        public string DataType { get { return dataType; } }
-
-        public override string ToString()
-        {
-            return "\"" + value + "\"" + (language != null ? "@" + language : "");
-        }
     }
 
     public class Variable : Resource

@@ -63,7 +63,7 @@ namespace SemWeb.Remote
                     if (index >= 0 && term != null)
                         values[index] = ReadTerm(term);
                 }
-                if (!sink.Add(new VariableBindings(head, values)))
+                if (!sink.Add(new VariableBindings(values)))
                     break;
             }
             sink.Finished();
@@ -79,8 +79,7 @@ namespace SemWeb.Remote
                     return new Entity(null);
                 default:
                     string language = term.GetAttribute("xml:lang");
-                    string dataType = term.GetAttribute("datatype");
-                    return new Literal(term.InnerText, language == "" ? null : language, dataType == "" ? null : dataType);
+                    return new Literal(term.InnerText, language == "" ? null : language);
             }
         }
     }

@@ -27,8 +27,6 @@ namespace SemWeb
     {
         private readonly List<Statement> statements = new List<Statement>();
 
-        public List<Statement> Statements { get { return statements; } }
-
         /// <summary>Adds every statement the reader produces.</summary>
         public void Import(RdfXmlReader source)
         {
@@ -114,7 +112,7 @@ namespace SemWeb
             foreach (XmlAttribute a in e.Attributes)
             {
                 if (a.NamespaceURI == RDF || a.Prefix == "xml" || a.Prefix == "xmlns" || a.Name == "xmlns" || a.NamespaceURI == "") continue;
-                add(new Statement(subject, new Entity(a.NamespaceURI + a.LocalName), new Literal(a.Value, Language(e), null)));
+                add(new Statement(subject, new Entity(a.NamespaceURI + a.LocalName), new Literal(a.Value, Language(e))));
             }
         }
 
@@ -157,11 +155,7 @@ namespace SemWeb
                 ReadPropertyAttributes(e, blank);
                 obj = blank;
             }
-            else
-            {
-                string dataType = e.GetAttribute("datatype", RDF);
-                obj = new Literal(e.InnerText, Language(e), dataType == "" ? null : dataType);
-            }
+            else obj = new Literal(e.InnerText, Language(e));
             add(new Statement(subject, predicate, obj));
         }
 
