@@ -100,8 +100,7 @@ namespace HttpStandins
                     + "Connection: close\r\n\r\n";
                 byte[] headBytes = Encoding.ASCII.GetBytes(head);
                 stream.Write(headBytes, 0, headBytes.Length);
-                if (request == null || request.Method != "HEAD")
-                    stream.Write(response.Body, 0, response.Body.Length);
+                stream.Write(response.Body, 0, response.Body.Length);
                 stream.Flush();
             }
         }
@@ -151,17 +150,7 @@ namespace HttpStandins
             }
 
             MemoryStream body = new MemoryStream();
-            if ((request.Header("Transfer-Encoding") ?? "").ToLowerInvariant().Contains("chunked"))
-            {
-                int size;
-                while ((size = Convert.ToInt32(ReadLine(stream).Split(';')[0].Trim(), 16)) > 0)
-                {
-                    CopyBytes(stream, body, size);
-                    ReadLine(stream);
-                }
-                while (!string.IsNullOrEmpty(ReadLine(stream))) { }
-            }
-            else if (request.Header("Content-Length") != null)
+            if (request.Header("Content-Length") != null)
                 CopyBytes(stream, body, int.Parse(request.Header("Content-Length")));
             request.Body = body.ToArray();
             return request;

@@ -1,7 +1,6 @@
-// Stand-in for the SPARQL endpoints named in Privavel.Factic's Settings: answers SPARQL 1.1
-// protocol requests (GET ?query=, POST form-encoded query=, POST application/sparql-query) over
-// one data file (Turtle or RDF/XML), handing the query work to dotNetRdf's Leviathan engine.
-// SELECT/ASK answers are W3C SPARQL XML results; CONSTRUCT/DESCRIBE answers are RDF/XML.
+// Stand-in for the SPARQL endpoints named in Privavel.Factic's Settings: answers the SELECT
+// queries SparqlHttpSource sends (POST, form-encoded query=) over one data file (Turtle or
+// RDF/XML), handing the query work to dotNetRdf's Leviathan engine, with W3C SPARQL XML results.
 using System;
 using System.IO;
 using System.Text;
@@ -29,16 +28,7 @@ namespace HttpStandins
 
         public Response Handle(Request request)
         {
-            string queryText = null;
-            string contentType = (request.Header("Content-Type") ?? "").ToLowerInvariant();
-            if (request.Method == "GET")
-                queryText = HttpUtility.ParseQueryString(request.Url.Query)["query"];
-            else if (request.Method == "POST" && contentType.StartsWith("application/sparql-query"))
-                queryText = Encoding.UTF8.GetString(request.Body);
-            else if (request.Method == "POST")
-                queryText = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(request.Body))["query"];
-            if (string.IsNullOrEmpty(queryText))
-                return Response.Text(400, "No query given.\n");
+            string queryText = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(request.Body))["query"];
 
             SparqlQuery query;
             try
@@ -50,25 +40,14 @@ namespace HttpStandins
                 return Response.Text(400, "Query parse error: " + e.Message + "\n" + queryText + "\n");
             }
 
-            object result;
+            SparqlResultSet result;
             lock (gate)
-                result = processor.ProcessQuery(query);
+                result = (SparqlResultSet)processor.ProcessQuery(query);
 
             MemoryStream output = new MemoryStream();
             StreamWriter writer = new StreamWriter(output, new UTF8Encoding(false));
-            Response response = new Response();
-            if (result is SparqlResultSet)
-            {
-                new SparqlXmlWriter().Save((SparqlResultSet)result, writer);
-                response.ContentType = "application/sparql-results+xml; charset=utf-8";
-            }
-            else
-            {
-                new RdfXmlWriter().Save((IGraph)result, writer);
-                response.ContentType = "application/rdf+xml; charset=utf-8";
-            }
-            response.Body = output.ToArray();
-            return response;
+            new SparqlXmlWriter().Save(result, writer);
+            return new Response { ContentType = "application/sparql-results+xml; charset=utf-8", Body = output.ToArray() };
         }
     }
 }
