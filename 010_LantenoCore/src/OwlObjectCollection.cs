@@ -87,8 +87,8 @@ namespace Lanteno.Core
 				if (!objTable.ContainsKey(toRemove.Uri))
 					return;
 				parent.TypeCache.Remove(toRemove.Uri);
+				objList.Remove(objTable[toRemove.Uri]);
 				objTable.Remove(toRemove.Uri);
-				objList.Remove(toRemove);
 			}
 		}
 

@@ -67,14 +67,12 @@ namespace Lanteno.Core
 
         public void Remove(T subSet)
         {
-            // Wraps the item in a new StrongReference. Removal from the list therefore succeeds
-            // only if that reference compares equal to the stored one.
             Remove(new StrongReference<T>(subSet));
         }
 
         public void Remove(IReference<T> subSet)
         {
-            subSets.Remove(subSet);
+            subSets.RemoveAll(r => r.Uri == subSet.Uri);
 
             // The child's Parent is cleared even when the list did not contain it. A reference
             // that resolves to null throws here.

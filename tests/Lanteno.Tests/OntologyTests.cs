@@ -65,6 +65,15 @@ namespace Lanteno.Tests
             // the inverse reference is added on the target instance
             Assert.Equal("beetle", o.Instances["engine"].Properties.Object["partOf"][0].Referenced.Uri);
             Assert.Equal(4, ((OwlCardinality)o.Classes["Car"].Restrictions[0]).Cardinality);
+
+            // removed items leave the collection, a moved class leaves its old parent
+            o.Classes.Add(new OwlClass("Temp"));
+            o.Classes.Remove("Temp");
+            o.Instances.Remove(o.Instances["engine"]);
+            o.Classes["Part"].Subclasses.Add(o.Classes["Bike"]);
+            Assert.Equal(new[] { "Vehicle", "Car", "Bike", "Part" }, Uris(o.Classes));
+            Assert.Equal(new[] { "beetle" }, Uris(o.Instances));
+            Assert.Equal(new[] { "Car" }, Uris(o.Classes["Vehicle"].Subclasses));
         }
 
         [Fact]
