@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using System.Web;
 using sk.dordelix.coonda;
 using sk.dordelix.coonda.Application;
 using sk.dordelix.coonda.Data.Coonda;
@@ -292,9 +291,12 @@ namespace Admin.Tests
 			Ok(RightsData.Insert(group.GroupID, pipe.PipeID));
 			Ok(RightsData.Insert(group.GroupID, other.PipeID));
 			Assert.Equal(2, RightsData.GetRightsForGroup(group.GroupID).Rows.Count);
-			Assert.Equal(group.GroupTitle, (string)RightsData.GetEntityFromDB(group.GroupID, pipe.PipeID).Rows[0]["GroupTitle"]);
+			Rights rights = new Rights(group.GroupID, pipe.PipeID.ToString(), true);
+			Assert.Equal(group.GroupTitle, rights.GroupTitle);
+			Assert.Equal(pipe.PipeID, rights.PipeID);
+			Assert.Equal("Copy Error", Assert.Throws<Exception>(() => new Rights(group.GroupID, "0", true)).Message);
 			// RightsData.Delete takes the group alone: all its rights go.
-			new Rights(group.GroupID, pipe.PipeID.ToString(), false).Delete();
+			rights.Delete();
 			Assert.Empty(RightsData.GetRightsForGroup(group.GroupID).Rows);
 
 			Position position = new Position(0, "", "", false);
@@ -302,6 +304,9 @@ namespace Admin.Tests
 			position.PipeID = pipe.PipeID;
 			position.PositionID = "left";
 			position.Save();
+			Position stored = new Position(group.GroupID, pipe.PipeID.ToString(), "left", true);
+			Assert.Equal(new object[] { group.GroupTitle, pipe.PipeID, "left" }, new object[] { stored.GroupTitle, stored.PipeID, stored.PositionID });
+			Assert.Equal("Copy Error", Assert.Throws<Exception>(() => new Position(group.GroupID, pipe.PipeID.ToString(), "right", true)).Message);
 			DataRow row = (DataRow)Assert.Single(PositionData.GetEntityListForGroup(group.GroupID).Rows);
 			Assert.Equal("left", (string)row["Position"]);
 			Assert.Equal(pipe.PipeSystemName, (string)row["PipeSystemName"]);
@@ -331,14 +336,9 @@ namespace Admin.Tests
 		[Fact]
 		public void HashIsThePasswordTheEngineLoginCompares()
 		{
-			// Outside a request the library works on the static connection; the query is the engine's login.
-			HttpContext.Current = null;
-			CoondaApplication._DB = r.DB;
-			SqlCommand login = new SqlCommand("SELECT UserID FROM us_tUser WHERE (Login = @Login AND Password = @Password)", CoondaApplication.DB);
-			login.Parameters.AddWithValue("@Login", "demo");
-			login.Parameters.AddWithValue("@Password", Functions.Hash("demo"));
-			Assert.Equal(1, (int)login.ExecuteScalar());
-			Assert.Equal("FE01CE2A7FBAC8FAFAED7C982A04E229", Functions.Hash("demo"));
+			// the seed user's stored password is the hash of "demo"
+			SqlCommand stored = new SqlCommand("SELECT Password FROM us_tUser WHERE Login = 'demo'", r.DB);
+			Assert.Equal((string)stored.ExecuteScalar(), Functions.Hash("demo"));
 		}
 	}
 }

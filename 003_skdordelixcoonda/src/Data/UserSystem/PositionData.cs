@@ -23,7 +23,8 @@ namespace sk.dordelix.coonda.Data.UserSystem
 			string SQL = "SELECT ";
 			SQL += "\ta.GroupID, ";
 			SQL += "\ta.GroupTitle, ";
-			SQL += "\ta.PipeID ";
+			SQL += "\ta.PipeID, ";
+			SQL += "\ta.OperatorID ";
 			SQL += "\tFROM us_vGroupPipePosition a , cd_vPipe b";
 			SQL += "\tWHERE a.GroupID = '" + GroupID.ToString() + "' AND a.PipeID = b.PipeID";
 			SQL += " AND a.PipeID = '" + PipeID.ToString() + "'";

@@ -15,7 +15,8 @@ namespace sk.dordelix.coonda.Data.UserSystem {
 			string mySQL = "SELECT ";
 			mySQL += "	a.GroupID, ";
 			mySQL += "	a.GroupTitle, ";
-			mySQL += "	a.PipeID ";
+			mySQL += "	a.PipeID, ";
+			mySQL += "	a.OperatorID ";
 			mySQL += "	FROM us_vGroupPipe a ";
 			mySQL += "	WHERE a.GroupID = '"+GroupID+"' AND a.PipeID = '"+PipeID+"'";
 			return sk.dordelix.coonda.Application.CoondaApplication.ExecuteSelect(sk.dordelix.coonda.Application.CoondaApplication.DB, mySQL);

@@ -27,14 +27,17 @@ namespace sk.dordelix.coonda.Objects.UserSystem
         }
 
         /// <summary>
-        /// PipeID and Position arguments are ignored, and this constructor never calls Load. A
-        /// non-zero GroupID, or LoadFromDB true, returns with only GroupID set.
+        /// A non-zero GroupID, or LoadFromDB true, loads the position stored for GroupID, PipeID
+        /// and Position.
         /// </summary>
         public Position(int GroupID, string PipeID, string Position, bool LoadFromDB)
         {
             this.m_GroupID = GroupID;
             if ((this.m_GroupID != 0) || (LoadFromDB))
             {
+                this.m_PipeID = Convert.ToInt32(PipeID);
+                this.m_Position = Position;
+                this.Load();
                 return;
             }
 

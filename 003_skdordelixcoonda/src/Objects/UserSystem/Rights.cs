@@ -19,7 +19,11 @@ namespace sk.dordelix.coonda.Objects.UserSystem
         {
             m_GroupID = GroupID;
 
-            if (m_GroupID != 0 || LoadFromDB) return;
+            if (m_GroupID != 0 || LoadFromDB){
+                m_PipeID = Convert.ToInt32(PipeID);
+                Load();
+                return;
+            }
 
             m_GroupID = 0;
             m_PipeID = 0;
