@@ -1231,6 +1231,8 @@ namespace Lanteno.Core
 
                         OwlClass instanceClass = (ontology2 != null) ? ontology2.Classes[localName] : null;
                         OwlInstance instance = new OwlInstance(instanceClass, name2);
+                        // its values are added under the loaded ontology's optimizations
+                        instance.Ontology = currentOntology;
 
                         // an empty element has no properties to read
                         if (reader.IsEmptyElement)
@@ -1317,10 +1319,12 @@ namespace Lanteno.Core
             }
             reader.Close();
 
-            // resolve restriction properties that were referenced before they were loaded
+            // resolve parents and restriction properties that were referenced before they were loaded
             for (int i = 0; i < currentOntology.Classes.Count; i++)
             {
                 OwlClass cls = currentOntology.Classes[i];
+                if (cls.Parent is WeakReference<OwlClass> && cls.Parent.Resolve() != null)
+                    cls.Parent.Resolve().Subclasses.Add(cls);
                 if (cls.Restrictions.Count > 0)
                 {
                     for (int j = 0; j < cls.Restrictions.Count; j++)

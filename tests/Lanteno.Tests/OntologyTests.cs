@@ -125,22 +125,31 @@ namespace Lanteno.Tests
             string owl = "<?xml version=\"1.0\"?><rdf:RDF xmlns=\"http://example.org/c#\" xml:base=\"http://example.org/c\""
                 + " xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:rdfs=\"http://www.w3.org/2000/01/rdf-schema#\""
                 + " xmlns:owl=\"http://www.w3.org/2002/07/owl#\">"
-                + "<owl:Class rdf:ID=\"Vehicle\"><rdfs:label>Vehicle</rdfs:label></owl:Class>"
                 + "<owl:Class rdf:ID=\"Car\"><rdfs:label>Car</rdfs:label><rdfs:subClassOf rdf:resource=\"#Vehicle\"/>"
                 + "<rdfs:subClassOf><owl:Restriction><owl:onProperty rdf:resource=\"#wheels\"/>"
                 + "<owl:cardinality>4</owl:cardinality></owl:Restriction></rdfs:subClassOf></owl:Class>"
+                + "<owl:Class rdf:ID=\"Vehicle\"><rdfs:label>Vehicle</rdfs:label></owl:Class>"
                 + "<owl:DatatypeProperty rdf:ID=\"wheels\"><rdfs:label>wheels</rdfs:label><rdfs:domain rdf:resource=\"#Vehicle\"/></owl:DatatypeProperty>"
+                + "<owl:ObjectProperty rdf:ID=\"towedBy\"/><owl:ObjectProperty rdf:ID=\"tows\"><owl:inverseOf rdf:resource=\"#towedBy\"/></owl:ObjectProperty>"
                 + "<Car rdf:ID=\"beetle\"><rdfs:label>Beetle</rdfs:label><wheels>4</wheels></Car>"
-                + "<Car rdf:ID=\"mini\"><wheels>4</wheels><rdfs:label>Mini</rdfs:label></Car></rdf:RDF>";
-            Ontology o = Ontology.Load(new MemoryStream(Encoding.UTF8.GetBytes(owl)));
+                + "<Car rdf:ID=\"mini\"><wheels>4</wheels><tows rdf:resource=\"#beetle\"/><rdfs:label>Mini</rdfs:label></Car></rdf:RDF>";
+            OntologyLoader loader = new OntologyLoader();
+            loader.Optimizations = new Ontology.Optimization();
+            loader.Optimizations.AddInverseObjectPropertyReference = false;
+            loader.Load(new MemoryStream(Encoding.UTF8.GetBytes(owl)));
+            Ontology o = loader.Ontology;
 
-            Assert.Equal(new[] { "Vehicle", "Car" }, Uris(o.Classes));
+            // a class declared before its parent still joins the parent's subclasses
+            Assert.Equal(new[] { "Car", "Vehicle" }, Uris(o.Classes));
             Assert.Equal("Vehicle", o.Classes["Car"].Parent.Uri);
+            Assert.Equal(new[] { "Car" }, Uris(o.Classes["Vehicle"].Subclasses));
             Assert.Equal(1, o.Classes["Car"].Restrictions.Count);
             Assert.Equal("Vehicle", o.DatatypeProperties["wheels"].Domain[0].Uri);
             Assert.Equal(new[] { "beetle", "mini" }, Uris(o.Instances));
             Assert.Equal("4", o.Instances["beetle"].Properties.Datatype["wheels"][0].Value);
             Assert.Equal("Mini", o.Instances["mini"].Label);
+            // instance values follow the loader's optimizations: no inverse value added
+            Assert.Empty(o.Instances["beetle"].Properties.Object);
         }
 
         [Fact]
