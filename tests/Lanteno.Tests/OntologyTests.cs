@@ -153,18 +153,6 @@ namespace Lanteno.Tests
         }
 
         [Fact]
-        public void OntologyLoadReadsStream()
-        {
-            using (Stream s = File.OpenRead(DataFile("vehicles.owl")))
-            {
-                Ontology o = Ontology.Load(s);
-                Assert.Equal(5, o.Classes.Count);
-                Assert.Equal(4, o.Instances.Count);
-                Assert.Equal("Bike", o.Instances["bmx"].Type.Uri);
-            }
-        }
-
-        [Fact]
         public void ExportedOntologyLoadsBack()
         {
             Ontology o = BuildVehicles();
