@@ -46,7 +46,7 @@ namespace Factic.Tests
             Assert.Equal("Company car", provider.GetLabel(NS + "CarBenefit", "sk"));
             Assert.Equal("car1", provider.GetLabel(NS + "car1"));
             Assert.Equal("Europe", provider.GetLabels(NS + "Europe")["en"]);
-            Assert.Null(provider.GetLabel(NS + "Nothing"));
+            Assert.Equal(NS + "Nothing", provider.GetLabel(NS + "Nothing"));
             Assert.Equal("", provider.GetComment(NS + "Europe"));
             Assert.Empty(provider.GetComments(NS + "Europe"));
         }
@@ -54,7 +54,7 @@ namespace Factic.Tests
         [Fact]
         public void ClassAndInstanceProperties()
         {
-            Assert.Equal(new[] { NS + "Offer", NS + "Offer", NS + "Region" }, provider.GetClassProperties(NS + "Offer").OrderBy(u => u));
+            Assert.Equal(new[] { NS + "hasBenefit", NS + "hasDutyLocation" }, provider.GetClassProperties(NS + "Offer").OrderBy(u => u));
             Assert.Empty(provider.GetClassProperties(NS + "Nothing"));
             Assert.Equal(new[] { NS + "hasBenefit", NS + "hasBenefit", NS + "hasDutyLocation", NS + "salary" }, provider.GetInstanceProperties(NS + "developer"));
         }
@@ -76,6 +76,8 @@ namespace Factic.Tests
         [Fact]
         public void DirectResourcesAssociatedViaAProperty()
         {
+            // CarBenefit is declared before its parent Benefit
+            Assert.Equal(new[] { "Offer", "Benefit", "Region" }, provider.GetDirectResourcesAssociatedVia("http://www.w3.org/2000/01/rdf-schema#subClassOf", "http://www.w3.org/2000/01/rdf-schema#Resource"));
             Assert.Equal(new[] { "CarBenefit", "MealBenefit" }, provider.GetDirectResourcesAssociatedVia("http://www.w3.org/2000/01/rdf-schema#subClassOf", NS + "Benefit").OrderBy(u => u));
             Assert.Equal(new[] { "car1", "car2" }, provider.GetDirectResourcesAssociatedVia(RDF + "type", NS + "CarBenefit").OrderBy(u => u));
             // Like the subclasses of a class, the resources under a region are those that are part of it.

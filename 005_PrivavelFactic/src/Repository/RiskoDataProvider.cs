@@ -373,7 +373,7 @@ namespace Privavel.Factic.Repository
             
             string localName = UriInfo.ParseLocalName(uri);
 
-            string label = null;
+            string label = uri;
 
             OwlObject obj = ontology.ResolveUri(localName);
 
@@ -428,8 +428,8 @@ namespace Privavel.Factic.Repository
         }
 
         /// <summary>
-        /// Returns an empty list when the class is unknown. Otherwise it collects the domain
-        /// classes of every object property; the given class is not used as a filter.
+        /// Returns an empty list when the class is unknown. Otherwise it lists the object
+        /// properties whose domain is the class.
         /// </summary>
         public List<string> GetClassProperties(string uri)
         {
@@ -459,9 +459,9 @@ namespace Privavel.Factic.Repository
                 {
                     OwlClass domain = d.Resolve();
 
-                    if (domain != null)
+                    if (domain == klass)
                     {
-                        result.Add(domain.FullUri);
+                        result.Add(objProp.FullUri);
                     }
                 }
             }
@@ -641,7 +641,8 @@ namespace Privavel.Factic.Repository
 
                     if (klass.Parent == null)
                     {
-                        resources.Add(klass.Uri);
+                        if (!resources.Contains(klass.Uri))
+                            resources.Add(klass.Uri);
                         continue;
                     }
                     // GetTopLevelType returns null if a parent fails to resolve, and such classes
