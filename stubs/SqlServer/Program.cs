@@ -9,9 +9,6 @@ namespace SqlServerStandIn
 {
     public static class Program
     {
-        public static int Port = 1433;
-        public static string MariaDbHost = "127.0.0.1";
-        public static int MariaDbPort = 3306;
         public static bool Debug;
         static readonly object logLock = new object();
         static int nextSpid = 51;
@@ -23,17 +20,14 @@ namespace SqlServerStandIn
             {
                 switch (args[i])
                 {
-                    case "--port": Port = int.Parse(args[++i]); break;
-                    case "--mariadb-host": MariaDbHost = args[++i]; break;
-                    case "--mariadb-port": MariaDbPort = int.Parse(args[++i]); break;
                     case "--debug": Debug = true; break;
-                    default: Console.Error.WriteLine("usage: SqlServer [--port 1433] [--mariadb-host 127.0.0.1] [--mariadb-port 3306] [--debug]"); return 2;
+                    default: Console.Error.WriteLine("usage: SqlServer [--debug]"); return 2;
                 }
             }
             if (Environment.GetEnvironmentVariable("SQLSERVER_DEBUG") == "1") Debug = true;
-            TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 1433);
             listener.Start();
-            Log("listening on 127.0.0.1:" + Port + ", statements go to MariaDB at " + MariaDbHost + ":" + MariaDbPort);
+            Log("listening on 127.0.0.1:1433, statements go to MariaDB at 127.0.0.1:3306");
             while (true)
             {
                 TcpClient client = listener.AcceptTcpClient();

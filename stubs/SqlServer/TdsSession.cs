@@ -1,6 +1,6 @@
 // Stand-in for Microsoft SQL Server: one client connection speaking TDS 7.x (PRELOGIN, LOGIN7,
-// SQL batches, RPC, bulk load, attention, transaction manager requests); every statement and
-// procedure call is handed on to MariaDB through MySqlConnector.
+// SQL batches, RPC, bulk load, attention); every statement and procedure call is handed on to
+// MariaDB through MySqlConnector.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -18,7 +18,6 @@ namespace SqlServerStandIn
         const string ServerName = "COONDA-MARIADB";
         static readonly Regex BulkMetadataBatch = new Regex(@"^\s*select\s+@@trancount\s*;?\s*SET\s+FMTONLY\s+ON\s+select\s+\*\s+from\s+(.+?)\s+SET\s+FMTONLY\s+OFF", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         static readonly Regex InsertBulk = new Regex(@"^\s*insert\s+bulk\s+((?:\[[^\]]*\]|[^\s(\[])+)", RegexOptions.IgnoreCase);
-        static readonly Regex Use = new Regex(@"^\s*use\s+(\[[^\]]+\]|[^\s;]+)\s*;?\s*$", RegexOptions.IgnoreCase);
 
         readonly TcpClient client;
         readonly NetworkStream net;
@@ -27,11 +26,8 @@ namespace SqlServerStandIn
         byte packetId;
         uint tdsVersion = 0x74000004;
         MySqlConnection db;
-        string loginDatabase;
         string user;
         string bulkTable;
-        MySqlTransaction transaction;
-        long transactionId;
 
         class Message { public byte Type; public byte Status; public byte[] Payload; }
         class RpcParam { public string Name; public byte Status; public TypeInfo Type; public object Value; public bool ByRef { get { return (Status & 1) != 0; } } }
@@ -155,7 +151,6 @@ namespace SqlServerStandIn
                     case 0x03: Rpc(m.Payload, w); break;
                     case 0x07: BulkLoad(m.Payload, w); break;
                     case 0x06: w.Done(TdsWriter.DoneAttn, 0, 0); break;
-                    case 0x0E: TransactionManager(m.Payload, w); break;
                     default:
                         Error(w, 0, "The stand-in does not support TDS message type " + m.Type + ".", 16);
                         w.Done(TdsWriter.DoneError, 0, 0);
@@ -232,7 +227,7 @@ namespace SqlServerStandIn
             }
             MySqlConnectionStringBuilder csb = new MySqlConnectionStringBuilder
             {
-                Server = Program.MariaDbHost, Port = (uint)Program.MariaDbPort, UserID = user, Password = password,
+                Server = "127.0.0.1", Port = 3306, UserID = user, Password = password,
                 Database = database, AllowUserVariables = true, GuidFormat = MySqlGuidFormat.None, ConvertZeroDateTime = true,
                 Pooling = false, DefaultCommandTimeout = 0, CharacterSet = "utf8mb4", SslMode = MySqlSslMode.None,
                 AllowPublicKeyRetrieval = true, TreatTinyAsBoolean = true
@@ -241,16 +236,6 @@ namespace SqlServerStandIn
             {
                 db = new MySqlConnection(csb.ConnectionString);
                 db.Open();
-                if (database.Length == 0)
-                {
-                    // A login without a database gets its default database: the one named like the login, if there is one.
-                    using (MySqlCommand c = new MySqlCommand("SELECT SCHEMA_NAME FROM information_schema.SCHEMATA WHERE SCHEMA_NAME = @n", db))
-                    {
-                        c.Parameters.AddWithValue("@n", user);
-                        object found = c.ExecuteScalar();
-                        if (found != null) db.ChangeDatabase((string)found);
-                    }
-                }
             }
             catch (MySqlException e)
             {
@@ -261,10 +246,9 @@ namespace SqlServerStandIn
                 w.Done(TdsWriter.DoneError, 0, 0);
                 return false;
             }
-            loginDatabase = db.Database ?? "";
             packetSize = requestedPacketSize < 512 || requestedPacketSize > 32767 ? 4096 : requestedPacketSize;
-            w.EnvChange(1, loginDatabase.Length > 0 ? loginDatabase : "master", "master");
-            w.Message(false, 5701, 2, 0, "Changed database context to '" + (loginDatabase.Length > 0 ? loginDatabase : "master") + "'.", ServerName, "", 1);
+            w.EnvChange(1, database, "master");
+            w.Message(false, 5701, 2, 0, "Changed database context to '" + database + "'.", ServerName, "", 1);
             w.EnvChangeCollation(TypeInfo.DefaultCollation);
             w.EnvChange(2, "us_english", "");
             w.LoginAck(tdsVersion >= 0x74000004 ? 0x74000004 : tdsVersion, "Microsoft SQL Server");
@@ -277,9 +261,7 @@ namespace SqlServerStandIn
         {
             if (Program.Debug) Program.Log("[" + spid + "] reset connection");
             bulkTable = null;
-            transaction = null;
             db.ResetConnectionAsync().GetAwaiter().GetResult();
-            if (loginDatabase.Length > 0 && db.Database != loginDatabase) db.ChangeDatabase(loginDatabase);
         }
 
         // ---- SQL batch ----
@@ -298,18 +280,9 @@ namespace SqlServerStandIn
                 w.Done(0, 0, 0);
                 return;
             }
-            if ((m = Use.Match(text)).Success)
-            {
-                string old = db.Database;
-                try { db.ChangeDatabase(SqlTranslator.LastPart(m.Groups[1].Value)); }
-                catch (MySqlException e) { Error(w, e.Number, e.Message); w.Done(TdsWriter.DoneError, 0, 0); return; }
-                w.EnvChange(1, db.Database, old);
-                w.Done(0, 0, 0);
-                return;
-            }
             string sql = SqlTranslator.Translate(text);
             if (sql.Trim().Trim(';').Trim().Length == 0) { w.Done(0, 0, 0); return; }
-            using (MySqlCommand cmd = new MySqlCommand(sql, db, transaction))
+            using (MySqlCommand cmd = new MySqlCommand(sql, db))
                 Execute(cmd, w, false);
         }
 
@@ -461,7 +434,7 @@ namespace SqlServerStandIn
             if (k < ps.Count && (ps[k].Name == "" || ps[k].Name.Equals("@stmt", StringComparison.OrdinalIgnoreCase))) stmt = ps[k++].Value as string;
             if (k < ps.Count && (ps[k].Name == "" || ps[k].Name.Equals("@params", StringComparison.OrdinalIgnoreCase))) k++;
             if (stmt == null) { Error(w, 214, "Procedure expects parameter '@statement' of type 'ntext/nchar/nvarchar'.", 16, "sp_executesql"); return false; }
-            using (MySqlCommand cmd = new MySqlCommand(SqlTranslator.Translate(stmt), db, transaction))
+            using (MySqlCommand cmd = new MySqlCommand(SqlTranslator.Translate(stmt), db))
             {
                 for (; k < ps.Count; k++) cmd.Parameters.Add(Parameter(ps[k].Name.StartsWith("@") ? ps[k].Name : "@" + ps[k].Name, ps[k].Value));
                 if (!Execute(cmd, w, true)) return false;
@@ -482,7 +455,7 @@ namespace SqlServerStandIn
             using (MySqlCommand c = new MySqlCommand("SELECT r.ROUTINE_NAME, p.PARAMETER_NAME, p.PARAMETER_MODE FROM information_schema.ROUTINES r " +
                 "LEFT JOIN information_schema.PARAMETERS p ON p.SPECIFIC_SCHEMA = r.ROUTINE_SCHEMA AND p.SPECIFIC_NAME = r.SPECIFIC_NAME " +
                 "AND p.ROUTINE_TYPE = 'PROCEDURE' AND p.ORDINAL_POSITION > 0 " +
-                "WHERE r.ROUTINE_SCHEMA = DATABASE() AND r.ROUTINE_NAME = @n AND r.ROUTINE_TYPE = 'PROCEDURE' ORDER BY p.ORDINAL_POSITION", db, transaction))
+                "WHERE r.ROUTINE_SCHEMA = DATABASE() AND r.ROUTINE_NAME = @n AND r.ROUTINE_TYPE = 'PROCEDURE' ORDER BY p.ORDINAL_POSITION", db))
             {
                 c.Parameters.AddWithValue("@n", name);
                 using (MySqlDataReader rd = c.ExecuteReader())
@@ -514,7 +487,7 @@ namespace SqlServerStandIn
             StringBuilder sql = new StringBuilder();
             List<string> args = new List<string>();
             List<string> outVars = new List<string>();
-            using (MySqlCommand cmd = new MySqlCommand { Connection = db, Transaction = transaction })
+            using (MySqlCommand cmd = new MySqlCommand { Connection = db })
             {
                 for (int i = 0; i < formal.Count; i++)
                 {
@@ -537,7 +510,7 @@ namespace SqlServerStandIn
             {
                 try
                 {
-                    using (MySqlCommand c = new MySqlCommand("SELECT " + string.Join(", ", outAt.Select(i => outVars[i])), db, transaction))
+                    using (MySqlCommand c = new MySqlCommand("SELECT " + string.Join(", ", outAt.Select(i => outVars[i])), db))
                     using (MySqlDataReader rd = c.ExecuteReader())
                         if (rd.Read())
                             for (int j = 0; j < outAt.Count; j++) outValues[outAt[j]] = rd.IsDBNull(j) ? null : rd.GetValue(j);
@@ -569,7 +542,7 @@ namespace SqlServerStandIn
             List<ColumnInfo> cols;
             try
             {
-                using (MySqlCommand c = new MySqlCommand("SELECT * FROM `" + table.Replace("`", "``") + "` LIMIT 0", db, transaction))
+                using (MySqlCommand c = new MySqlCommand("SELECT * FROM `" + table.Replace("`", "``") + "` LIMIT 0", db))
                 using (MySqlDataReader rd = c.ExecuteReader())
                     cols = Columns(rd);
             }
@@ -581,7 +554,7 @@ namespace SqlServerStandIn
             }
             // select @@trancount
             w.ColMetadata(new List<ColumnInfo> { new ColumnInfo { Name = "", Type = TypeInfo.IntN(4) } });
-            w.Byte(0xD1); w.Value(TypeInfo.IntN(4), transaction != null ? 1 : 0);
+            w.Byte(0xD1); w.Value(TypeInfo.IntN(4), 0);
             w.Done(TdsWriter.DoneMore | TdsWriter.DoneCount, TdsWriter.CmdSelect, 1);
             // SET FMTONLY ON select * from <table>: the columns, no rows
             w.ColMetadata(cols);
@@ -647,13 +620,13 @@ namespace SqlServerStandIn
             }
             if (!Program.Debug) Program.Log("[" + spid + "] bulk load into " + table + " (" + string.Join(", ", names) + "): " + rows.Count + " rows");
             string head = "INSERT INTO `" + table.Replace("`", "``") + "` (" + string.Join(", ", names.Select(n => "`" + n.Replace("`", "``") + "`")) + ") VALUES ";
-            MySqlTransaction own = transaction == null ? db.BeginTransaction() : null;
+            MySqlTransaction own = db.BeginTransaction();
             try
             {
                 const int chunk = 500;
                 for (int start = 0; start < rows.Count; start += chunk)
                 {
-                    using (MySqlCommand cmd = new MySqlCommand { Connection = db, Transaction = own ?? transaction })
+                    using (MySqlCommand cmd = new MySqlCommand { Connection = db, Transaction = own })
                     {
                         StringBuilder sql = new StringBuilder(head);
                         for (int j = start; j < Math.Min(rows.Count, start + chunk); j++)
@@ -673,62 +646,16 @@ namespace SqlServerStandIn
                         cmd.ExecuteNonQuery();
                     }
                 }
-                own?.Commit();
+                own.Commit();
             }
             catch (MySqlException e)
             {
-                try { own?.Rollback(); } catch (Exception) { }
+                try { own.Rollback(); } catch (Exception) { }
                 Error(w, e.Number, e.Message);
                 w.Done(TdsWriter.DoneError, 0, 0);
                 return;
             }
             w.Done(TdsWriter.DoneCount, TdsWriter.CmdInsert, rows.Count);
-        }
-
-        // ---- transactions (SqlConnection.BeginTransaction) ----
-
-        void TransactionManager(byte[] payload, TdsWriter w)
-        {
-            TdsReader r = new TdsReader(payload);
-            r.SkipAllHeaders();
-            int request = r.UShort();
-            try
-            {
-                switch (request)
-                {
-                    case 5: // begin
-                        transaction = db.BeginTransaction();
-                        transactionId++;
-                        TransactionEnv(w, 8, BitConverter.GetBytes(transactionId), new byte[0]);
-                        break;
-                    case 7: // commit
-                    case 8: // rollback
-                        if (transaction != null)
-                        {
-                            if (request == 7) transaction.Commit(); else transaction.Rollback();
-                            transaction = null;
-                        }
-                        TransactionEnv(w, request == 7 ? (byte)9 : (byte)10, new byte[0], BitConverter.GetBytes(transactionId));
-                        break;
-                    default:
-                        Error(w, 0, "The stand-in does not support transaction manager request " + request + ".");
-                        w.Done(TdsWriter.DoneError, 0, 0);
-                        return;
-                }
-            }
-            catch (Exception e) when (e is MySqlException || e is InvalidOperationException)
-            {
-                Error(w, e is MySqlException me ? me.Number : 0, e.Message);
-                w.Done(TdsWriter.DoneError, 0, 0);
-                return;
-            }
-            w.Done(0, 0, 0);
-        }
-
-        static void TransactionEnv(TdsWriter w, byte type, byte[] newValue, byte[] oldValue)
-        {
-            w.Byte(0xE3); w.UShort(1 + 1 + newValue.Length + 1 + oldValue.Length);
-            w.Byte(type); w.Byte((byte)newValue.Length); w.Bytes(newValue); w.Byte((byte)oldValue.Length); w.Bytes(oldValue);
         }
     }
 }

@@ -2,9 +2,8 @@
 # Starts what stands in for Microsoft SQL Server here: a MariaDB server with its own
 # data dir on 127.0.0.1:3306 (databases coonda and lanteno, user coonda/coonda, the
 # schemas from db/*.sql) and the TDS listener on 127.0.0.1:1433 that hands every
-# statement on to it. Safe to run again; `start.sh reload` drops and reloads both
-# databases from db/*.sql (done anyway when a file changed since it was loaded);
-# `start.sh restart` rebuilds and restarts the TDS listener.
+# statement on to it. Safe to run again; a database whose db/*.sql changed since it
+# was loaded is dropped and reloaded.
 set -euo pipefail
 
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/../.." && pwd)"
@@ -14,15 +13,6 @@ MARIADB_LOG=/tmp/coonda-mariadb.log
 LOG=/tmp/coonda-sqlserver.log
 LOADED=/tmp/coonda-mariadb-loaded
 PIDFILE=/tmp/coonda-sqlserver.pid
-RELOAD=0
-RESTART=0
-for arg in "$@"; do
-  case "$arg" in
-    reload) RELOAD=1 ;;
-    restart) RESTART=1 ;;
-    *) echo "usage: start.sh [reload] [restart]" >&2; exit 2 ;;
-  esac
-done
 
 log() { echo "[start.sh] $*" | tee -a "$LOG"; }
 
@@ -69,14 +59,14 @@ GRANT SELECT ON mysql.proc TO 'coonda'@'localhost';
 FLUSH PRIVILEGES;"
 
 # A database is (re)loaded from db/<name>.sql when it is missing, when that file changed since
-# it was last loaded, or on `reload`.
+# it was last loaded.
 mkdir -p "$LOADED"
 for db in coonda lanteno; do
   file="$ROOT/db/$db.sql"
   exists=$(sql -N -e "SELECT COUNT(*) FROM information_schema.SCHEMATA WHERE SCHEMA_NAME='$db'")
   sum=none
   [ -f "$file" ] && sum=$(sha256sum "$file" | cut -d' ' -f1)
-  if [ "$RELOAD" = 1 ] || [ "$exists" = 0 ] || [ "$sum" != "$(cat "$LOADED/$db" 2>/dev/null || echo none)" ]; then
+  if [ "$exists" = 0 ] || [ "$sum" != "$(cat "$LOADED/$db" 2>/dev/null || echo none)" ]; then
     sql -e "DROP DATABASE IF EXISTS \`$db\`; CREATE DATABASE \`$db\` CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;"
     if [ -f "$file" ]; then
       log "loading $file into $db"
@@ -94,11 +84,6 @@ CSPROJ="$ROOT/stubs/SqlServer/SqlServer.csproj"
 if [ ! -f "$CSPROJ" ]; then
   log "no $CSPROJ: TDS listener not started"
   exit 0
-fi
-if [ "$RESTART" = 1 ] && [ -f "$PIDFILE" ]; then
-  kill "$(cat "$PIDFILE")" 2>/dev/null || true
-  for i in $(seq 1 20); do port_open 1433 || break; sleep 0.25; done
-  rm -f "$PIDFILE"
 fi
 if port_open 1433; then
   log "something already listens on 127.0.0.1:1433"
