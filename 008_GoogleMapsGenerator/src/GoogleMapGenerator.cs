@@ -128,6 +128,7 @@ namespace GoogleMapsGenerator
                 // is not applied to the bytes.
                 StreamReader n_reader = new StreamReader(g_stream, System.Text.Encoding.GetEncoding(1250));
                 strContent = n_reader.ReadToEnd();
+                g_response.Close();
                 return (strContent);
             }
             catch (Exception ex)

@@ -45,6 +45,9 @@ namespace Coonda.Tests
 			Assert.Contains("<p class=\\\"text\\\">Welcome to Coonda: this text comes from a file in the site.", widget);
 			Assert.EndsWith("\"position\": \"main\"}", widget);
 			Assert.Contains("<div id=\"main\">", page);
+			// a page without header tags or load events leaves no placeholders
+			Assert.Contains("<body onload=\"placeWidgets();\">", page);
+			Assert.DoesNotContain("{{", page);
 		}
 
 		[Fact]
@@ -52,14 +55,6 @@ namespace Coonda.Tests
 		{
 			Assert.Contains("\"page_name\": \"mainpage\"", Request(""));
 			Assert.Contains("\"page_name\": \"mainpage\"", Request("?www=nosuchpage"));
-		}
-
-		[Fact]
-		public void PageWithoutHeaderTagsOrLoadEventsLeavesNoPlaceholders()
-		{
-			string page = Request("?www=mainpage");
-			Assert.Contains("<body onload=\"placeWidgets();\">", page);
-			Assert.DoesNotContain("{{", page);
 		}
 
 		[Fact]
@@ -75,10 +70,14 @@ namespace Coonda.Tests
 		[Fact]
 		public void MapPageCarriesScriptWithGazetteerCoordinatesAndMapDiv()
 		{
-			string page = Request("?www=mappage");
-			Assert.Contains("new GLatLng(48.1486,17.1077)", page.Substring(0, page.IndexOf("</head>")));
-			Assert.Contains("<body onload=\"placeWidgets();initialize()\">", page);
-			Assert.Contains("<div id=\\\"map_canvas\\\" style=\\\"height: 300px\\\"", Widget(page, "mappipe"));
+			// asked three times: each answer needs a connection to the geocoder that the one before gave back
+			for (int i = 0; i < 3; i++)
+			{
+				string page = Request("?www=mappage");
+				Assert.Contains("new GLatLng(48.1486,17.1077)", page.Substring(0, page.IndexOf("</head>")));
+				Assert.Contains("<body onload=\"placeWidgets();initialize()\">", page);
+				Assert.Contains("<div id=\\\"map_canvas\\\" style=\\\"height: 300px\\\"", Widget(page, "mappipe"));
+			}
 		}
 
 		[Fact]
