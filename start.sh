@@ -9,10 +9,11 @@ dotnet build Coonda.sln -nologo -v q
 bash stubs/SqlServer/start.sh
 bash stubs/HttpStandins/start.sh
 
-pkill -f fastcgi-mono-server4 || true
+[ -f /tmp/coonda-fastcgi.pid ] && kill "$(cat /tmp/coonda-fastcgi.pid)" 2>/dev/null && sleep 1
 mkdir -p /tmp/coonda-eventlog
 MONO_EVENTLOG_TYPE=local:/tmp/coonda-eventlog setsid nohup fastcgi-mono-server4 \
   /applications=/:$ROOT/site/ /socket=tcp:127.0.0.1:9000 </dev/null >/tmp/coonda-fastcgi.log 2>&1 &
+echo $! > /tmp/coonda-fastcgi.pid
 
 cat > /tmp/coonda-nginx.conf <<CONF
 daemon on;
