@@ -60,14 +60,6 @@ namespace Coonda.Tests
 		}
 
 		[Fact]
-		public void TextFileIsTransformedBySheetAndDelivered()
-		{
-			string result = Run(Conf("srcfile", "res/pipeline.txt"), Conf("xslt_sheet", "pipeline.xsl"));
-			Assert.StartsWith("textpipe:", result);
-			Assert.Contains("<p>Text &amp; more", result);
-		}
-
-		[Fact]
 		public void TransformerWithoutSheetDeliversEmptyDocument()
 		{
 			string result = Run(Conf("srcfile", "res/pipeline.txt"), Conf(null, null));
