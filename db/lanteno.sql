@@ -7,7 +7,8 @@
 -- parameter the caller does not send arrives as NULL. Objects are stored by their local name
 -- (Uri, e.g. "Car"); a local name names one object across Type, ObjectProperty,
 -- DatatypeProperty and Instance. A parent or inverse given by a name not stored yet is kept by
--- name and linked when that object is inserted.
+-- name and linked when that object is inserted. An Insert procedure given a name already stored
+-- rewrites that row and returns its ID; InsertInstance also drops the instance's stored values.
 -- Column order of Instance, ObjectPropertyReference and DatatypePropertyReference is fixed:
 -- the exporter bulk-copies into columns 2.. of each.
 
@@ -228,9 +229,10 @@ CREATE PROCEDURE InsertType(IN OntologyID INT, IN Uri VARCHAR(255), IN Label VAR
   IN Parent VARCHAR(255), OUT ID BIGINT)
 BEGIN
   DECLARE parentId BIGINT DEFAULT (SELECT p.TypeID FROM `Type` p WHERE p.Uri = Parent ORDER BY p.TypeID LIMIT 1);
-  INSERT INTO `Type` (OntologyID, Uri, Label, ParentID, ParentUri)
-  VALUES (OntologyID, Uri, IFNULL(Label, ''), parentId, Parent);
-  SET ID = LAST_INSERT_ID();
+  SET ID = (SELECT t.TypeID FROM `Type` t WHERE t.Uri = Uri);
+  REPLACE INTO `Type` (TypeID, OntologyID, Uri, Label, ParentID, ParentUri)
+  VALUES (ID, OntologyID, Uri, IFNULL(Label, ''), parentId, Parent);
+  SET ID = IFNULL(ID, LAST_INSERT_ID());
   UPDATE `Type` c SET c.ParentID = ID WHERE c.ParentUri = Uri AND c.ParentID IS NULL AND c.TypeID <> ID;
 END$$
 
@@ -309,11 +311,12 @@ CREATE PROCEDURE InsertObjectProperty(IN OntologyID INT, IN Uri VARCHAR(255), IN
 BEGIN
   DECLARE inverseId BIGINT DEFAULT (SELECT p.ID FROM ObjectProperty p WHERE p.Uri = Inverse ORDER BY p.ID LIMIT 1);
   DECLARE parentId BIGINT DEFAULT (SELECT p.ID FROM ObjectProperty p WHERE p.Uri = Parent ORDER BY p.ID LIMIT 1);
-  INSERT INTO ObjectProperty (OntologyID, Uri, IsFunctional, IsInverseFunctional, IsSymmetric, IsTransitive,
+  SET ID = (SELECT p.ID FROM ObjectProperty p WHERE p.Uri = Uri);
+  REPLACE INTO ObjectProperty (ID, OntologyID, Uri, IsFunctional, IsInverseFunctional, IsSymmetric, IsTransitive,
     InverseID, InverseUri, ParentID, ParentUri)
-  VALUES (OntologyID, Uri, IFNULL(IsFunctional, FALSE), IFNULL(IsInverseFunctional, FALSE),
+  VALUES (ID, OntologyID, Uri, IFNULL(IsFunctional, FALSE), IFNULL(IsInverseFunctional, FALSE),
     IFNULL(IsSymmetric, FALSE), IFNULL(IsTransitive, FALSE), inverseId, Inverse, parentId, Parent);
-  SET ID = LAST_INSERT_ID();
+  SET ID = IFNULL(ID, LAST_INSERT_ID());
   UPDATE ObjectProperty p SET p.InverseID = ID WHERE p.InverseUri = Uri AND p.InverseID IS NULL AND p.ID <> ID;
   UPDATE ObjectProperty p SET p.ParentID = ID WHERE p.ParentUri = Uri AND p.ParentID IS NULL AND p.ID <> ID;
 END$$
@@ -385,9 +388,10 @@ CREATE PROCEDURE InsertDatatypeProperty(IN OntologyID INT, IN Uri VARCHAR(255), 
   IN IsFunctional BOOLEAN, IN Parent VARCHAR(255), OUT ID BIGINT)
 BEGIN
   DECLARE parentId BIGINT DEFAULT (SELECT p.ID FROM DatatypeProperty p WHERE p.Uri = Parent ORDER BY p.ID LIMIT 1);
-  INSERT INTO DatatypeProperty (OntologyID, Uri, `Range`, IsFunctional, ParentID, ParentUri)
-  VALUES (OntologyID, Uri, IFNULL(`Range`, 6), IFNULL(IsFunctional, FALSE), parentId, Parent);
-  SET ID = LAST_INSERT_ID();
+  SET ID = (SELECT p.ID FROM DatatypeProperty p WHERE p.Uri = Uri);
+  REPLACE INTO DatatypeProperty (ID, OntologyID, Uri, `Range`, IsFunctional, ParentID, ParentUri)
+  VALUES (ID, OntologyID, Uri, IFNULL(`Range`, 6), IFNULL(IsFunctional, FALSE), parentId, Parent);
+  SET ID = IFNULL(ID, LAST_INSERT_ID());
   UPDATE DatatypeProperty p SET p.ParentID = ID WHERE p.ParentUri = Uri AND p.ParentID IS NULL AND p.ID <> ID;
 END$$
 
@@ -450,8 +454,11 @@ CREATE PROCEDURE InsertInstance(IN OntologyID INT, IN Uri VARCHAR(255), IN `Type
   IN Label VARCHAR(255), OUT ID BIGINT)
 BEGIN
   DECLARE typeId BIGINT DEFAULT (SELECT t.TypeID FROM `Type` t WHERE t.Uri = `Type` ORDER BY t.TypeID LIMIT 1);
-  INSERT INTO Instance (OntologyID, TypeID, Uri, Label) VALUES (OntologyID, typeId, Uri, Label);
-  SET ID = LAST_INSERT_ID();
+  SET ID = (SELECT i.InstanceID FROM Instance i WHERE i.Uri = Uri);
+  CALL DeleteInstanceObjectProperties(Uri);
+  CALL DeleteInstanceDatatypeProperties(Uri);
+  REPLACE INTO Instance (InstanceID, OntologyID, TypeID, Uri, Label) VALUES (ID, OntologyID, typeId, Uri, Label);
+  SET ID = IFNULL(ID, LAST_INSERT_ID());
 END$$
 
 CREATE PROCEDURE UpdateInstance(IN ID BIGINT, IN Uri VARCHAR(255), IN `Type` VARCHAR(255), IN Label VARCHAR(255))

@@ -154,12 +154,15 @@ namespace Lanteno.Tests
             Assert.Equal("Vehicle", o.Classes["Car"].Parent.Resolve().Uri);
             Assert.Equal(OwlDatatypeProperty.Datatype.Int, o.DatatypeProperties["hasWheels"].Range);
             Assert.Equal("4", o.Instances["beetle"].Properties.Datatype["hasWheels"][0].Value);
+            beetle.Properties.Datatype["hasWheels"][0].Value = "3";
+            beetle.Synchronize();
+            Assert.Equal("3", o.Instances["beetle"].Properties.Datatype["hasWheels"][0].Value);
 
             MemoryStream ms = new MemoryStream();
             o.Save(ms);
             Ontology back = Ontology.Load(new MemoryStream(ms.ToArray()));
             Assert.Equal("Vehicle", back.Classes["Car"].Parent.Uri);
-            Assert.Equal("4", back.Instances["beetle"].Properties.Datatype["hasWheels"][0].Value);
+            Assert.Equal("3", back.Instances["beetle"].Properties.Datatype["hasWheels"][0].Value);
 
             o.Instances.Remove("beetle");
             o.DatatypeProperties.Remove("hasWheels");
