@@ -6,7 +6,6 @@ using System.Linq;
 using Privavel.Factic;
 using Privavel.Factic.Facets.ObjectFacets;
 using Privavel.Factic.Repository;
-using Privavel.Factic.SessionState;
 using Xunit;
 
 namespace Factic.Tests
