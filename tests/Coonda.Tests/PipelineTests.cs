@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Web;
 using System.Web.Hosting;
+using coonda.conf;
 using soltelio.abstracts;
 using Xunit;
 
@@ -72,6 +73,16 @@ namespace Coonda.Tests
 		{
 			string result = Run(Conf("srcfile", "res/none.txt"), Conf("xslt_sheet", "pipeline.xsl"));
 			Assert.Contains("<p />", result);
+		}
+
+		// ConfigProvider adds the params of each conf of a module in turn; a later one of the same name stands.
+		[Fact]
+		public void RepeatedModuleParamTakesLaterValue()
+		{
+			ModuleModel module = new ModuleModel("text", "generator", "TextFileGenerator.dll");
+			module.addConfigParam("srcfile", "res/none.txt");
+			module.addConfigParam("srcfile", "res/pipeline.txt");
+			Assert.Contains("Text &amp; more", Run(module.Config, Conf("xslt_sheet", "pipeline.xsl")));
 		}
 	}
 }

@@ -43,6 +43,7 @@ namespace Coonda.Tests
 			string widget = Widget(page, "textpipe");
 			Assert.NotNull(widget);
 			Assert.Contains("<p class=\\\"text\\\">Welcome to Coonda: this text comes from a file in the site.", widget);
+			Assert.Contains("Entry is free ($0).", widget);
 			Assert.EndsWith("\"position\": \"main\"}", widget);
 			Assert.Contains("<div id=\"main\">", page);
 			// a page without header tags or load events leaves no placeholders

@@ -50,7 +50,7 @@ namespace coonda.conf
         /// <param name = "value">Node to string value.</param>
         public void addConfigParam(string key, string value)
         {
-            config.Add(key, value);
+            config[key] = value;
         }
 
         public string ID

@@ -68,6 +68,7 @@ namespace coonda.executor
 					AbstractTransformer tran = null;
 					AbstractSerializer	ser = null;
 					gen = setGenerator(pm);
+					if (gen == null) continue;
 					tran = setAllTransformers(gen,pm);
 					ser = setSerializer(gen,tran,pm);
 
@@ -79,16 +80,15 @@ namespace coonda.executor
 					//which set up to AbstractModule.context of transformer and so on...)
 					gen.startProcessingData();
 				}
-
-				merger.StackStream();
 			}
 			catch(Exception ex)
 			{
 				CoondaLoger.addEntry( "Executor\r\n" +
 										"Unhandled module exception:\r\n" +
 										ex.Message + "\r\n\r\n" + ex.StackTrace, System.Diagnostics.EventLogEntryType.Error);
-				return;
 			}
+
+			merger.StackStream();
 		}
 		#endregion
 

@@ -76,7 +76,7 @@ namespace coonda.executor
 				customHeaderTags += "\r\n";
 			}
 
-			retval = Regex.Replace(retval, "{{custom_header_tags}}", customHeaderTags);
+			retval = retval.Replace("{{custom_header_tags}}", customHeaderTags);
 
 
 			// create custom javascript load events
@@ -89,7 +89,7 @@ namespace coonda.executor
 				customBodyLoadEvents += Tag;
 			}
 
-			retval = Regex.Replace(retval, "{{custom_body_load_events}}", customBodyLoadEvents);
+			retval = retval.Replace("{{custom_body_load_events}}", customBodyLoadEvents);
 
 			// include content into layout stream
 
@@ -119,7 +119,7 @@ namespace coonda.executor
 				replace = replace.Substring(0, replace.Length-1);
 			replace += "]}";
 
-			retval = Regex.Replace(retval, "{{content}}", replace);
+			retval = retval.Replace("{{content}}", replace);
 
 			context.Response.Write(retval);
 		}

@@ -11,7 +11,7 @@ namespace coonda.modules
 {
 	public static class CoondaModuleFactory
 	{
-		private static Hashtable ModuleList = new Hashtable();
+		private static Hashtable ModuleList = Hashtable.Synchronized(new Hashtable());
 
 		public static bool LoadModule(string moduleName, string key)
 		{
@@ -38,14 +38,15 @@ namespace coonda.modules
 					// buffer
 					Type buff = exportedTypes[i];
 
-					// find valid modles (valid base class) and add it to 
+					// find the first valid modle (valid base class) and add it to 
 					string validType = buff.BaseType.ToString();
 					if (validType == "soltelio.abstracts.AbstractGenerator"
 						|| validType == "soltelio.abstracts.AbstractSerializer"
 						|| validType == "soltelio.abstracts.AbstractTransformer")
 					{
 						// create CoondaModule object and add it to factory
-						ModuleList.Add(key, new CoondaModule(buff.FullName, assembly));
+						ModuleList[key] = new CoondaModule(buff.FullName, assembly);
+						break;
 					}
 				}
 			}
