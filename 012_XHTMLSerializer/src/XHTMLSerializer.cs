@@ -67,7 +67,7 @@ namespace XHTMLSerializer
             {
                 currentException = e;
                 CoondaLoger.addEntry("XHTMLSerializer\r\nInvalid input XML stream. \r\n" + currentException.Message + "\r\n\r\n" + currentException.StackTrace, EventLogEntryType.Error);
-                inputStream = new XPathDocument(new MemoryStream());
+                inputStream = new XPathDocument(new StringReader("<null />"));
             }
 
             outputStream = new MemoryStream();

@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Text;
 using System.Web;
 using System.Web.Hosting;
 using coonda.conf;
+using Org.System.Xml.Sax;
 using soltelio.abstracts;
 using Xunit;
 
@@ -27,13 +29,13 @@ namespace Coonda.Tests
 		}
 
 		// Joins the modules as coonda.executor.Executor does: generator -> transformer -> serializer -> consumer.
-		public string Run(Hashtable generatorConf, Hashtable transformerConf)
+		public string Run(Hashtable generatorConf, Hashtable transformerConf, Hashtable serializerConf)
 		{
 			HttpContext context = Context();
 			Hashtable shared = new Hashtable();
 			AbstractGenerator gen = new TextFileGenerator.TextFileGenerator(context, generatorConf, shared);
 			AbstractTransformer tran = new XSLTTransformer.XSLTTransformer(context, transformerConf, shared);
-			AbstractSerializer ser = new XHTMLSerializer.XHTMLSerializer(context, new Hashtable(), shared);
+			AbstractSerializer ser = new XHTMLSerializer.XHTMLSerializer(context, serializerConf, shared);
 			gen.setConsumer(tran);
 			tran.setConsumer(ser);
 			ser.setConsumer(this, "textpipe");
@@ -55,9 +57,9 @@ namespace Coonda.Tests
 			return conf;
 		}
 
-		static string Run(Hashtable generatorConf, Hashtable transformerConf)
+		static string Run(Hashtable generatorConf, Hashtable transformerConf, Hashtable serializerConf = null)
 		{
-			return chain.Run(generatorConf, transformerConf);
+			return chain.Run(generatorConf, transformerConf, serializerConf ?? new Hashtable());
 		}
 
 		[Fact]
@@ -73,6 +75,35 @@ namespace Coonda.Tests
 		{
 			string result = Run(Conf("srcfile", "res/none.txt"), Conf("xslt_sheet", "pipeline.xsl"));
 			Assert.Contains("<p />", result);
+		}
+
+		// raw.xsl writes the text unescaped (a bare &), which the serializer's sheet can't read.
+		[Fact]
+		public void SerializerSheetOverMalformedInputGivesEmptyContent()
+		{
+			string result = Run(Conf("srcfile", "res/pipeline.txt"), Conf("xslt_sheet", "raw.xsl"), Conf("xslt_sheet", "pipeline.xsl"));
+			Assert.StartsWith("textpipe:", result);
+			Assert.DoesNotContain("Text", result);
+		}
+
+		class ElementNames : AbstractSAXHandler
+		{
+			public string names = "";
+			public override void StartDocument() { }
+			public override void EndDocument() { }
+			public override void StartElement(string uri, string name, string qName, IAttributes atts) { names += name + " "; }
+			public override void EndElement(string uri, string name, string qName) { }
+			public override void Characters(char[] ch, int start, int length) { }
+		}
+
+		[Fact]
+		public void SaxReaderGivesEventsToHandlerSetBeforeParse()
+		{
+			ElementNames handler = new ElementNames();
+			GeneralXMLReader reader = new GeneralXMLReader();
+			reader.ContentHandler = handler;
+			reader.Parse(new MemoryStream(Encoding.UTF8.GetBytes("<Content><p /></Content>")));
+			Assert.Equal("Content p ", handler.names);
 		}
 
 		// ConfigProvider adds the params of each conf of a module in turn; a later one of the same name stands.

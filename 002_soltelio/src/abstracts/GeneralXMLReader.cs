@@ -12,7 +12,7 @@ namespace soltelio.abstracts
 
 	public class GeneralXMLReader
 	{
-		private AElfred.SaxDriver saxDriver=null;
+		private AElfred.SaxDriver saxDriver=new AElfred.SaxDriver();
 		private MemoryStream inputStream=null;
 		private bool type;
 		
@@ -31,7 +31,6 @@ namespace soltelio.abstracts
 				// for the derived class to read whole.
 				if(type==GeneralXMLReaderType.SAX_PARSER)
 				{
-					saxDriver = new AElfred.SaxDriver();
 					saxDriver.Parse(new Org.System.Xml.Sax.InputSource<Stream>(stream));
 				}else
 				{
@@ -68,8 +67,7 @@ namespace soltelio.abstracts
 		}
 
 		/// <summary>
-		/// Only usable after Parse has created the driver in SAX mode; before that saxDriver is
-		/// null.
+		/// Set before Parse; the handlers stay with the reader's driver for every parse in SAX mode.
 		/// </summary>
 		public AbstractSAXHandler ContentHandler
 		{
