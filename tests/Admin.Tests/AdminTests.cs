@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -331,6 +332,23 @@ namespace Admin.Tests
 			pipe.Delete();
 			ex = Assert.Throws<Exception>(() => pipe.Delete());
 			Assert.Equal("Pipe not found", ex.Message);
+		}
+
+		[Fact]
+		public void ProcedureLeavingItsMessageNullGivesAnEmptyMessage()
+		{
+			string name = r.Tag + "_spNoMessage";
+			new SqlCommand("CREATE PROCEDURE " + name + "(OUT oReturnValue INT, OUT oReturnMessage VARCHAR(8000)) SET oReturnValue = 1", r.DB).ExecuteNonQuery();
+			try
+			{
+				ArrayList outParams = new ArrayList { new SqlParameter("@oReturnValue", SqlDbType.Int), new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000) };
+				SPReturn ret = CoondaApplication.ExecuteProcedure(name, new ArrayList(), outParams);
+				Assert.Equal(new object[] { 1, "" }, new object[] { ret.ReturnValue, ret.ReturnMessage });
+			}
+			finally
+			{
+				new SqlCommand("DROP PROCEDURE " + name, r.DB).ExecuteNonQuery();
+			}
 		}
 
 		[Fact]

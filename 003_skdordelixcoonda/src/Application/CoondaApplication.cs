@@ -141,7 +141,7 @@ namespace sk.dordelix.coonda.Application
             // The lookup by "Return" finds the "return" parameter because parameter name lookup
             // ignores case.
             spr = new SPReturn((int)cmd.Parameters["Return"].Value);
-            spr.ReturnMessage = (String)cmd.Parameters["@oReturnMessage"].Value;
+            spr.ReturnMessage = Convert.ToString(cmd.Parameters["@oReturnMessage"].Value);
             spr.ReturnValue = (int)cmd.Parameters["@oReturnValue"].Value;
             // Missing or non-integer identity and generic outputs are ignored, leaving those
             // fields at their defaults.
