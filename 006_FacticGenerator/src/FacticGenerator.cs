@@ -10,6 +10,7 @@ using Privavel.Factic.SessionState;
 namespace FacticGenerator
 {
 	public class FacticGenerator : soltelio.abstracts.AbstractGenerator {
+		private static readonly object coreLock = new object();
 		
 		public FacticGenerator(HttpContext Vars, Hashtable Config, Hashtable sharedMemory) : base(Vars, Config, sharedMemory) 
 		{ 		
@@ -28,17 +29,20 @@ namespace FacticGenerator
 			bool coreInitLocalHandle = false;
 			
 			// One started core is stored in AppDomain data and reused by every later request until
-			// the application domain unloads.
-			if (AppDomain.CurrentDomain.GetData("factic_core") == null)
+			// the application domain unloads; the first requests start it one at a time.
+			lock (coreLock)
 			{
-				factic = new Core((StreamWriter)null);
-				factic.Startup();
-				AppDomain.CurrentDomain.SetData("factic_core", factic);
-				coreInitLocalHandle = true;
-			}
-			else
-			{
-				factic = (Core)AppDomain.CurrentDomain.GetData("factic_core");
+				if (AppDomain.CurrentDomain.GetData("factic_core") == null)
+				{
+					factic = new Core((StreamWriter)null);
+					factic.Startup();
+					AppDomain.CurrentDomain.SetData("factic_core", factic);
+					coreInitLocalHandle = true;
+				}
+				else
+				{
+					factic = (Core)AppDomain.CurrentDomain.GetData("factic_core");
+				}
 			}
 			
 			Session facticSession;
