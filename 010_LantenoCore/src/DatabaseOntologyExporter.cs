@@ -133,12 +133,13 @@ namespace Lanteno.Core
                             // debugger if one is attached.
                             id = db.SelectTypeId(ot);
                             idcache[ot] = id;
-                            Debugger.Break();
+                            if (Debugger.IsAttached)
+                                Debugger.Break();
                         }
                         otypeid = id;
                     }
-                    // Breaks into the debugger for URIs over 100 characters.
-                    if (instance.Uri.Length > 100)
+                    // Breaks into an attached debugger for URIs over 100 characters.
+                    if (instance.Uri.Length > 100 && Debugger.IsAttached)
                         Debugger.Break();
                     instanceTable.Rows.Add(
                         instance.Ontology.ID,
@@ -266,27 +267,33 @@ namespace Lanteno.Core
             // NOTE: Export of instances are disabled when exporting imports!
             bool tmp = exportInstances;
             exportInstances = false;
-            foreach (OwlNamespace import in ontology.Imports)
+            try
             {
-                db.InsertImport(ontology, import);
-                // This import is recorded but its ontology is never loaded or exported.
-                if (import.BaseNamespace == "http://purl.org/dc/elements/1.1/#".TrimEnd('#'))
-                    continue;
-                // Imports already in the database are not reloaded, which also stops an import
-                // cycle from repeating.
-                Ontology importedOntology = db.SelectOntology(import.BaseNamespace, false);
-                if (importedOntology == null)
+                foreach (OwlNamespace import in ontology.Imports)
                 {
-                    OntologyLoader importLoader = new OntologyLoader();
-                    Uri importUri = new Uri(import.BaseNamespace);
-                    importLoader.Load(importUri);
-                    importedOntology = importLoader.Ontology;
-                    // Recursive export of the loaded import, with instances still disabled.
-                    Export(importedOntology);
+                    db.InsertImport(ontology, import);
+                    // This import is recorded but its ontology is never loaded or exported.
+                    if (import.BaseNamespace == "http://purl.org/dc/elements/1.1/#".TrimEnd('#'))
+                        continue;
+                    // Imports already in the database are not reloaded, which also stops an import
+                    // cycle from repeating.
+                    Ontology importedOntology = db.SelectOntology(import.BaseNamespace, false);
+                    if (importedOntology == null)
+                    {
+                        OntologyLoader importLoader = new OntologyLoader();
+                        Uri importUri = new Uri(import.BaseNamespace);
+                        importLoader.Load(importUri);
+                        importedOntology = importLoader.Ontology;
+                        // Recursive export of the loaded import, with instances still disabled.
+                        Export(importedOntology);
+                    }
                 }
             }
-            // Not restored if an import fails to load or export, since no finally block is used.
-            exportInstances = tmp;
+            finally
+            {
+                // Restored also when an import fails to load or export.
+                exportInstances = tmp;
+            }
         }
 
         #region Type export methods

@@ -195,8 +195,14 @@ namespace Lanteno.Core
         {
             // FileMode.Create overwrites any existing file at this path.
             FileStream f = new FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-            Save(f);
-            f.Close();
+            try
+            {
+                Save(f);
+            }
+            finally
+            {
+                f.Close();
+            }
         }
 
         public override void Save(Stream stream)
@@ -485,11 +491,18 @@ namespace Lanteno.Core
             if (cache != null)
                 cache.Flush();
 
-            // Attached only for this export and removed afterwards, so a second Save does not
-            // write instances twice. Classes and properties come from the in-memory ontology.
+            // Attached only for this export and removed afterwards, also when it throws, so a
+            // second Save does not write instances twice. Classes and properties come from the
+            // in-memory ontology.
             ontology.InstancesExporting += new ExportStatusHandler(ontology_InstancesExporting);
-            ontology.Export(stream);
-            ontology.InstancesExporting -= new ExportStatusHandler(ontology_InstancesExporting);
+            try
+            {
+                ontology.Export(stream);
+            }
+            finally
+            {
+                ontology.InstancesExporting -= new ExportStatusHandler(ontology_InstancesExporting);
+            }
         }
 
         /// <summary>

@@ -314,10 +314,10 @@ namespace Lanteno.Core {
 
 			insertTypeCommand.CommandType = CommandType.StoredProcedure;
 			insertTypeCommand.ExecuteNonQuery();
+			insertTypeCommand.Connection.Close();
 
 			// The new id is read from the output parameter after the command has run.
 			owlClass.ID = (long)idParameter.Value;
-			insertTypeCommand.Connection.Close();
 		}
 
 		public void UpdateType(OwlClass owlClass) {
@@ -845,9 +845,9 @@ namespace Lanteno.Core {
 
 			insertCommand.CommandType = CommandType.StoredProcedure;
 			insertCommand.ExecuteNonQuery();
+			insertCommand.Connection.Close();
 
 			instance.ID = (long)idParameter.Value;
-			insertCommand.Connection.Close();
 		}
 
 		/// <summary>

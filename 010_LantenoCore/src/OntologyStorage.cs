@@ -571,7 +571,8 @@ namespace Lanteno.Core
             : base(capacity)
         {
             // The queue records each instance this cache has taken in, with a flag for whether the
-            // storage already holds its current state. Flush writes those that do not.
+            // storage already holds its current state. Flush writes those that do not, then empties
+            // the queue and the cache.
             queue = new CacheQueue(capacity);
             // The one-argument constructor passes 0.25.
             this.syncThreshold = syncThreshold;
@@ -625,15 +626,20 @@ namespace Lanteno.Core
             }
             else
             {
+                // A full cache is flushed, which writes and clears it, before it takes another.
+                if (capacity != -1 && cache.Count >= capacity)
+                    Flush();
+
                 if (makeSafetyLookup)
                 {
-                    // To avoid an endless loop, remove the loading item.
+                    // To avoid an endless loop, remove the loading item. Loaded is removed too, so
+                    // the database copy is neither cached nor queued in place of this instance.
                     storage.Loading -= new OntologyStorageUnresolvedOperationHandler(storage_Loading);
-                    // This goes through storage.Load, which counts a miss on this cache and raises
-                    // Loaded. This cache's Loaded handler then queues the database copy as
-                    // synchronized.
+                    storage.Loaded -= new OntologyStorageIOOperationCompleteHandler(storage_Loaded);
+                    // This goes through storage.Load, which counts a miss on this cache.
                     OwlInstance databaseInstance = storage.Load<OwlInstance>(uri);
                     storage.Loading += new OntologyStorageUnresolvedOperationHandler(storage_Loading);
+                    storage.Loaded += new OntologyStorageIOOperationCompleteHandler(storage_Loaded);
 
                     if (databaseInstance != null)
                     {
@@ -647,9 +653,8 @@ namespace Lanteno.Core
                             instance.Properties.Add(databaseInstance.Properties.Datatype[i]);
                     }
 
-                    // Marked synchronized, so Flush does not write this instance unless it is
-                    // saved again.
-                    queue.Add(new CacheItem(instance, true));
+                    // Marked unsynchronized, so Flush writes the merged instance.
+                    queue.Add(new CacheItem(instance, false));
                 }
                 else
                     queue.Add(new CacheItem(instance, false));
@@ -674,11 +679,13 @@ namespace Lanteno.Core
         protected override void storage_Loaded(Object sender, OntologyStorageIOOperationCompleteEventArgs e)
         {
             OwlInstance instance = e.Object as OwlInstance;
-            // Loaded instances are queued as already synchronized, so Flush does not write
-            // unchanged database data back. Only the queue changes here; the dictionary is filled
-            // by Saving.
-            if (instance != null)
+            // Loaded instances are cached and queued as already synchronized, so Flush does not
+            // write unchanged database data back. As in ReadCache, a full cache takes no more.
+            if (instance != null && !cache.ContainsKey(instance.Uri) && (capacity == -1 || cache.Count < capacity))
+            {
+                cache.Add(instance.Uri, instance);
                 queue.Add(new CacheItem(instance, true));
+            }
         }
 
         /// <summary>
@@ -709,22 +716,28 @@ namespace Lanteno.Core
             for (Int32 i = 0; i < queue.Count; i++)
             {
                 if (!queue[i].Synchronized)
-                {
                     toSave.Add(queue[i].Instance);
-                    // Items are marked before the write and stay in the queue afterwards; a flush
-                    // does not empty the queue.
-                    queue[i].Synchronized = true;
-                }
             }
 
             // Saving and Saved are unhooked for the bulk write. While attached, storage_Saving
             // would cancel each save and re-queue the instance, and nothing would reach the
-            // database. Both are re-attached once BulkSave returns.
+            // database. Both are re-attached once BulkSave returns or throws; when it throws, the
+            // queue is kept, so the next Flush writes its items again.
             storage.Saving -= new OntologyStorageSavingOperationHandler(storage_Saving);
             storage.Saved -= new OntologyStorageIOOperationCompleteHandler(storage_Saved);
-            storage.BulkSave<OwlInstance>(toSave.ToArray());
-            storage.Saving += new OntologyStorageSavingOperationHandler(storage_Saving);
-            storage.Saved += new OntologyStorageIOOperationCompleteHandler(storage_Saved);
+            try
+            {
+                storage.BulkSave<OwlInstance>(toSave.ToArray());
+            }
+            finally
+            {
+                storage.Saving += new OntologyStorageSavingOperationHandler(storage_Saving);
+                storage.Saved += new OntologyStorageIOOperationCompleteHandler(storage_Saved);
+            }
+
+            // Every item is now stored, so the queue and the cache are cleared.
+            queue = new CacheQueue(capacity);
+            cache.Clear();
         }
 
         /// <summary>

@@ -214,7 +214,46 @@ namespace Lanteno.Tests
             Assert.Equal(0, back.Instances["bmx"].Properties.Count);
             Assert.Equal("Herbie", back.Instances["herbie"].Properties.Datatype["name"][0].Value);
         }
-    
+
+        [Fact]
+        public void ReadWriteCacheKeepsInstancesUntilItsFlushWritesThem()
+        {
+            OntologyDatabase db = EmptyDatabase();
+            Ontology schema = LoadSchema();
+            Ontology model = new Ontology();
+            model.Storage = new HybridStorage(schema, db, true);
+            model.Instances.Add(new OwlInstance(schema.Classes["Car"], "kitt"));
+            CachedHybridStorage storage = new CachedHybridStorage(schema, db, false, 2);
+            model.Storage = storage;
+
+            // a loaded instance stays cached; saved and then deleted, it stays deleted
+            OwlInstance kitt = model.Instances["kitt"];
+            Assert.Same(kitt, model.Instances["kitt"]);
+            kitt.Synchronize();
+            model.Instances.Remove("kitt");
+            storage.Cache.Flush();
+            Assert.Equal(OntologyDatabase.ResolveFromUriResult.Unresolved, db.ResolveFromUri("kitt"));
+
+            // a save with an unstored property fails at Flush and is written by the next one
+            OwlDatatypeProperty nick = new OwlDatatypeProperty("nick", OwlDatatypeProperty.Datatype.String);
+            OwlInstance beetle = new OwlInstance(schema.Classes["Car"], "beetle");
+            beetle.AddProperty(nick.MakeReference("Bug"));
+            model.Instances.Add(beetle);
+            Assert.ThrowsAny<Exception>(() => storage.Cache.Flush());
+            model.DatatypeProperties.Add(nick);
+            ((ReadWriteCache)storage.Cache).MakeSafetyLookup = true;
+            model.Instances.Add(new OwlInstance(schema.Classes["Bike"], "bmx"));
+            Assert.Equal(OntologyDatabase.ResolveFromUriResult.Unresolved, db.ResolveFromUri("bmx"));
+            // a third instance fills the cache of two, which is flushed first
+            model.Instances.Add(new OwlInstance(schema.Classes["Part"], "engine"));
+            Assert.Equal(1, storage.Cache.Count);
+            Assert.Equal("Bug", db.SelectInstance("beetle").Properties.Datatype["nick"][0].Value);
+            Assert.Equal(OntologyDatabase.ResolveFromUriResult.Instance, db.ResolveFromUri("bmx"));
+            storage.Cache.Flush();
+            Assert.Equal(0, storage.Cache.Count);
+            Assert.Equal(OntologyDatabase.ResolveFromUriResult.Instance, db.ResolveFromUri("engine"));
+        }
+
         [Fact]
         public void RepeatedHybridExportsReturnTheirConnections()
         {
