@@ -20,7 +20,7 @@ namespace Lanteno.Core
             byte[] bts = Encoding.UTF8.GetBytes(from);
             byte[] hash = md5.ComputeHash(bts);
             for (int i = 0; i < hash.Length; i++)
-                sb.Append(hash[i].ToString("X"));
+                sb.Append(hash[i].ToString("X2"));
             // The "ID" prefix makes the result start with a letter.
             return "ID" + sb.ToString();
         }

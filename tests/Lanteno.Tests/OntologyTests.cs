@@ -213,6 +213,8 @@ namespace Lanteno.Tests
             Assert.Equal(id, new HashUriFactory().GetUri("http://example.org/garage#beetle"));
             Assert.StartsWith("ID", id);
             Assert.NotEqual(id, UriFactory<string>.Default.GetUri("http://example.org/garage#bmx"));
+            // every byte of the hash gives two digits
+            Assert.Equal("IDD41D8CD98F00B204E9800998ECF8427E", new HashUriFactory().GetUri(""));
         }
 
         internal static string[] Uris<T>(IEnumerable<IReference<T>> items) where T : IReferenceable
