@@ -128,7 +128,8 @@ namespace Lanteno.Core
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Follows Equals: objects with the same Uri hash alike.
+            return uri != null ? uri.GetHashCode() : 0;
         }
 
         #region IComparable<OwlObject> Members

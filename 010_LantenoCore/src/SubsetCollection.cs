@@ -33,9 +33,9 @@ namespace Lanteno.Core
 
         public void Add(IReference<T> subSet, bool bindParent)
         {
-            // Duplicates are detected with Contains, so references count as equal only if the
-            // reference type's Equals says so.
-            if (subSets.Contains(subSet))
+            // A child already held under the same Uri is not added again, whatever the reference
+            // object.
+            if (subSets.Exists(r => r.Uri == subSet.Uri))
                 return;
 
             subSets.Add(subSet);

@@ -77,6 +77,21 @@ namespace Lanteno.Tests
         }
 
         [Fact]
+        public void ObjectsAndChildrenMatchByUri()
+        {
+            // equal objects hash alike
+            Assert.True(new HashSet<OwlObject> { new OwlClass("Car") }.Contains(new OwlClass("Car")));
+            // a child added twice is held once, and removing it by value takes it out
+            OwlClass vehicle = new OwlClass("Vehicle");
+            OwlClass car = new OwlClass("Car", vehicle);
+            vehicle.Subclasses.Add(car);
+            Assert.Equal(new[] { "Car" }, Uris(vehicle.Subclasses));
+            vehicle.Subclasses.Remove(car);
+            Assert.Empty(vehicle.Subclasses);
+            Assert.Null(car.Parent);
+        }
+
+        [Fact]
         public void LoaderLoadsFileWithEventsAndCancel()
         {
             OntologyLoader loader = new OntologyLoader();
