@@ -7,7 +7,8 @@ namespace Lanteno.Core
         }
 
         /// <summary>
-        /// Adding a property also adds, recursively, every subproperty that resolves.
+        /// Adding a property also adds, recursively, every subproperty that resolves and is not held
+        /// yet.
         /// </summary>
         public override void Add(OwlDatatypeProperty toAdd)
         {
@@ -18,12 +19,12 @@ namespace Lanteno.Core
         private void AddSubproperties(OwlDatatypeProperty parent)
         {
             OwlDatatypeProperty resolved;
-            // Unresolvable subproperties are skipped; a cyclic subproperty graph would recurse
-            // without end.
+            // Unresolvable subproperties and those already held are skipped, so a cyclic
+            // subproperty graph ends.
             foreach (IReference<OwlDatatypeProperty> subproperty in parent.Subproperties)
             {
                 resolved = subproperty.Resolve();
-                if (resolved != null)
+                if (resolved != null && !Contains(resolved.Uri))
                     Add(resolved);
             }
         }
@@ -38,7 +39,7 @@ namespace Lanteno.Core
 
         public override void Remove(OwlDatatypeProperty toRemove)
         {
-            // Removal cascades to every resolvable subproperty.
+            // Removal cascades to every resolvable subproperty still held.
             base.Remove(toRemove);
             RemoveSubproperties(toRemove);
         }
@@ -49,7 +50,7 @@ namespace Lanteno.Core
             foreach (IReference<OwlDatatypeProperty> subproperty in parent.Subproperties)
             {
                 resolved = subproperty.Resolve();
-                if (resolved != null)
+                if (resolved != null && Contains(resolved.Uri))
                 {
                     // This call already recurses into the subproperty's children, so the following
                     // call walks the same branch again.

@@ -3,8 +3,8 @@ namespace Lanteno.Core
     using System.Collections.Generic;
 
     /// <summary>
-    /// Adding an item also adds everything reachable through its submembers. Removing it also
-    /// removes its whole subtree.
+    /// Adding an item also adds everything reachable through its submembers that is not held yet.
+    /// Removing it also removes its whole subtree.
     /// </summary>
     public class OwlSubsetObjectCollection<T>: OwlObjectCollection<T> 
         where T: OwlObject, ISubset<T>
@@ -22,12 +22,11 @@ namespace Lanteno.Core
         private void AddSubset(T parent)
         {
             // Recursion goes through the overridden Add, so each descendant pulls in its own
-            // subtree. A cycle among submembers would not terminate unless the base Add stops on
-            // items already present.
+            // subtree. Items already present are skipped, so a cycle among submembers ends.
             foreach (IReference<T> subRef in parent.Submembers)
             {
                 T sub = subRef.Resolve();
-                if (sub != null)
+                if (sub != null && !Contains(sub.Uri))
                     Add(sub);
             }
         }
@@ -54,7 +53,7 @@ namespace Lanteno.Core
             foreach (IReference<T> subRef in parent.Submembers)
             {
                 T sub = subRef.Resolve();
-                if (sub != null)
+                if (sub != null && Contains(sub.Uri))
                 {
                     // Remove already removes the subtree recursively, so the following
                     // RemoveSubset call walks the same subtree a second time.

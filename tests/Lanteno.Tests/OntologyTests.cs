@@ -89,6 +89,22 @@ namespace Lanteno.Tests
             vehicle.Subclasses.Remove(car);
             Assert.Empty(vehicle.Subclasses);
             Assert.Null(car.Parent);
+
+            // properties that are subproperties of each other are added and removed together
+            OwlObjectProperty drives = new OwlObjectProperty("drives");
+            OwlObjectProperty steers = new OwlObjectProperty("steers");
+            drives.Subproperties.Add(steers);
+            steers.Subproperties.Add(drives);
+            Ontology o = new Ontology();
+            OwlObjectPropertyCollection properties = new OwlObjectPropertyCollection(new Ontology());
+            properties.Add(drives);
+            o.ObjectProperties.Add(drives);
+            Assert.Equal(new[] { "drives", "steers" }, Uris(properties));
+            Assert.Equal(new[] { "drives", "steers" }, Uris(o.ObjectProperties));
+            properties.Remove(steers);
+            o.ObjectProperties.Remove(steers);
+            Assert.Empty(properties);
+            Assert.Empty(o.ObjectProperties);
         }
 
         [Fact]
