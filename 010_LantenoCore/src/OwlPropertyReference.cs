@@ -116,10 +116,11 @@ namespace Lanteno.Core
             //Find out whether our property is part of a different ontology than we are...
             string name = prop.Uri;
             // Without a parent the plain property Uri is used and the property is never resolved.
+            // The plain Uri is also used when the parent or the property has no ontology.
             if (parent != null)
             {
                 T ourProperty = Property;
-                if (parent.Ontology != ourProperty.Ontology && parent.Ontology.DefaultNamespace != ourProperty.Ontology.DefaultNamespace)
+                if (parent.Ontology != null && ourProperty.Ontology != null && parent.Ontology != ourProperty.Ontology && parent.Ontology.DefaultNamespace != ourProperty.Ontology.DefaultNamespace)
                 {
                     OwlNamespace ns = parent.Ontology.Namespaces.GetByValue(ourProperty.Ontology.DefaultNamespace);
                     // The prefix is either the namespace name or the base namespace, for example

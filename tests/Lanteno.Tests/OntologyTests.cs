@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Xml;
 using Lanteno.Core;
 using Xunit;
 
@@ -105,6 +106,20 @@ namespace Lanteno.Tests
             o.ObjectProperties.Remove(steers);
             Assert.Empty(properties);
             Assert.Empty(o.ObjectProperties);
+        }
+
+        [Fact]
+        public void InstanceOutsideAnOntologyWritesItsValues()
+        {
+            Ontology o = BuildVehicles();
+            OwlInstance loose = new OwlInstance(new OwlClass("Trailer"), "trailer");
+            loose.AddProperty(o.DatatypeProperties["hasWheels"].MakeReference("2"));
+            StringWriter sw = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(sw);
+            loose.ToXml(writer);
+            writer.Flush();
+
+            Assert.Contains(">2</hasWheels>", sw.ToString());
         }
 
         [Fact]
