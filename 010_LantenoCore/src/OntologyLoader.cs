@@ -310,20 +310,14 @@ namespace Lanteno.Core
         /// <param name="uri">The URL of the ontology to be loaded.</param>
         public void Load(Uri uri)
         {
-            try
+            // a failed request or a malformed ontology is thrown to the caller
+            WebRequest wr = WebRequest.Create(uri);
+            WebResponse response = wr.GetResponse();
+            using (Stream s = response.GetResponseStream())
             {
-                WebRequest wr = WebRequest.Create(uri);
-                WebResponse response = wr.GetResponse();
-                using (Stream s = response.GetResponseStream())
-                {
-                    Load(s);
-                }
-                response.Close();
+                Load(s);
             }
-            catch
-            {
-
-            }
+            response.Close();
         }
 
         /// <summary>
@@ -1421,6 +1415,8 @@ namespace Lanteno.Core
                 Uri uri = new Uri(baseUri);
                 OntologyLoader ontologyLoader = new OntologyLoader();
                 ontologyLoader.schemaTable = schemaTable;
+                // kept in the table while it loads, so an import back to it ends there
+                ontologyLoader.Ontology = schemaTable[baseUri] = new Ontology();
                 ontologyLoader.Load(uri);
                 ontology = ontologyLoader.Ontology;
 

@@ -199,6 +199,33 @@ namespace Lanteno.Tests
         }
 
         [Fact]
+        public void LoaderLoadsImportsFromUris()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string a = Path.Combine(dir, "a.owl"), b = Path.Combine(dir, "b.owl"), bad = Path.Combine(dir, "bad.owl");
+            Func<string, string, string, string> owl = delegate(string self, string import, string cls)
+            {
+                return "<?xml version=\"1.0\"?><rdf:RDF xml:base=\"" + new Uri(self).AbsoluteUri + "\""
+                    + " xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:owl=\"http://www.w3.org/2002/07/owl#\">"
+                    + "<owl:Ontology rdf:about=\"\"><owl:imports rdf:resource=\"" + new Uri(import).AbsoluteUri + "\"/></owl:Ontology>"
+                    + "<owl:Class rdf:ID=\"" + cls + "\"/></rdf:RDF>";
+            };
+            // two ontologies that import each other
+            File.WriteAllText(a, owl(a, b, "Car"));
+            File.WriteAllText(b, owl(b, a, "Vehicle"));
+            File.WriteAllText(bad, owl(bad, a, "Bike").Replace("</rdf:RDF>", ""));
+            OntologyLoader loader = new OntologyLoader();
+            loader.Load(new Uri(a));
+
+            Assert.True(loader.Ontology.Classes.Contains("Car"));
+            Assert.True(loader.SchemaTable[new Uri(b).AbsoluteUri].Classes.Contains("Vehicle"));
+            // a malformed ontology is reported rather than loaded in part
+            Assert.Throws<XmlException>(() => Ontology.Load(new Uri(bad)));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void ExportedOntologyLoadsBack()
         {
             Ontology o = BuildVehicles();
