@@ -466,7 +466,7 @@ namespace Lanteno.Core
 				// the lookup.
 				OwlNamespace owlNamespace = o.Namespaces.GetByValue(nameSpace + "#");
 				// When the prefix names no entry in ontologyTable, TryGetValue sets ontology to
-				// null and the method returns null instead of falling back to this ontology.
+				// null, and the resource is kept whole below.
 				if (owlNamespace != null) ontologyTable.TryGetValue(owlNamespace.Name, out ontology);
 			}
 			if (ontology != null)
@@ -477,6 +477,9 @@ namespace Lanteno.Core
 				if (owlClass != null) reference = new StrongReference<OwlClass>(owlClass);
 				else reference = new WeakReference<OwlClass>(ontology, urlFragment);
 			}
+			// A class of no known ontology keeps its whole resource, as the loader does.
+			if (reference == null)
+				reference = new WeakReference<OwlClass>(null, resource);
 			return reference;
 		}
 	}
