@@ -32,11 +32,14 @@ namespace Lanteno.Core
         
         public OwlNamespace Add(string uri)
         {
+            // A URI already held returns its entry.
+            if (valueTable.ContainsKey(uri))
+                return valueTable[uri];
             // Generated prefixes run ns1, ns2, and so on.
             index++;
             OwlNamespace ns = new OwlNamespace("ns" + index, uri);
-            // If the prefix or the URI is already taken, nothing is stored, yet the new object is
-            // still returned.
+            // If the prefix is already taken, nothing is stored, yet the new object is still
+            // returned.
             Add(ns);
             return ns;
         }
