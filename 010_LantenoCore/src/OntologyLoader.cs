@@ -663,7 +663,8 @@ namespace Lanteno.Core
                                 {
                                     if (!reader.HasAttributes)
                                     {
-                                        reader.Skip();
+                                        // leaves the reader on the element's end, which the loop then reads past
+                                        reader.ReadSubtree().Close();
                                         continue;
                                     }
                                     string resource = reader.GetAttribute("rdf:resource");
@@ -692,7 +693,8 @@ namespace Lanteno.Core
                                 {
                                     if (!reader.HasAttributes)
                                     {
-                                        reader.Skip();
+                                        // leaves the reader on the element's end, which the loop then reads past
+                                        reader.ReadSubtree().Close();
                                         continue;
                                     }
                                     string resource = reader.GetAttribute("rdf:resource");
@@ -1197,7 +1199,8 @@ namespace Lanteno.Core
                         // if we're not parsing the instances, skip it!
                         if (!parseInstances)
                         {
-                            reader.Skip();
+                            // leaves the reader on the element's end, which the loop then reads past
+                            reader.ReadSubtree().Close();
                             continue;
                         }
 
@@ -1261,7 +1264,8 @@ namespace Lanteno.Core
                                         {
                                             if (!reader.HasAttributes)
                                             {
-                                                reader.Skip();
+                                                // leaves the reader on the element's end, which the loop then reads past
+                                                reader.ReadSubtree().Close();
                                                 continue;
                                             }
                                             string resource = reader.GetAttribute("rdf:resource");
