@@ -33,9 +33,9 @@ namespace Lanteno.Core
 
         public void Add(IReference<T> subSet, bool bindParent)
         {
-            // A child already held under the same Uri is not added again, whatever the reference
-            // object.
-            if (subSets.Exists(r => r.Uri == subSet.Uri))
+            // A child already held is not added again: the same reference, or any reference with
+            // the same Uri. References without a Uri, such as database ones, match only themselves.
+            if (subSets.Exists(r => r.Equals(subSet) || r.Uri != null && r.Uri == subSet.Uri))
                 return;
 
             subSets.Add(subSet);
@@ -72,7 +72,7 @@ namespace Lanteno.Core
 
         public void Remove(IReference<T> subSet)
         {
-            subSets.RemoveAll(r => r.Uri == subSet.Uri);
+            subSets.RemoveAll(r => r.Equals(subSet) || r.Uri != null && r.Uri == subSet.Uri);
 
             // The child's Parent is cleared even when the list did not contain it. A reference
             // that resolves to null throws here.
