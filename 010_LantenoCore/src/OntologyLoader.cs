@@ -310,20 +310,14 @@ namespace Lanteno.Core
         /// <param name="uri">The URL of the ontology to be loaded.</param>
         public void Load(Uri uri)
         {
-            try
+            // a failed request or a malformed ontology is thrown to the caller
+            WebRequest wr = WebRequest.Create(uri);
+            WebResponse response = wr.GetResponse();
+            using (Stream s = response.GetResponseStream())
             {
-                WebRequest wr = WebRequest.Create(uri);
-                WebResponse response = wr.GetResponse();
-                using (Stream s = response.GetResponseStream())
-                {
-                    Load(s);
-                }
-                response.Close();
+                Load(s);
             }
-            catch
-            {
-
-            }
+            response.Close();
         }
 
         /// <summary>
@@ -669,7 +663,8 @@ namespace Lanteno.Core
                                 {
                                     if (!reader.HasAttributes)
                                     {
-                                        reader.Skip();
+                                        // leaves the reader on the element's end, which the loop then reads past
+                                        reader.ReadSubtree().Close();
                                         continue;
                                     }
                                     string resource = reader.GetAttribute("rdf:resource");
@@ -698,7 +693,8 @@ namespace Lanteno.Core
                                 {
                                     if (!reader.HasAttributes)
                                     {
-                                        reader.Skip();
+                                        // leaves the reader on the element's end, which the loop then reads past
+                                        reader.ReadSubtree().Close();
                                         continue;
                                     }
                                     string resource = reader.GetAttribute("rdf:resource");
@@ -1203,7 +1199,8 @@ namespace Lanteno.Core
                         // if we're not parsing the instances, skip it!
                         if (!parseInstances)
                         {
-                            reader.Skip();
+                            // leaves the reader on the element's end, which the loop then reads past
+                            reader.ReadSubtree().Close();
                             continue;
                         }
 
@@ -1267,7 +1264,8 @@ namespace Lanteno.Core
                                         {
                                             if (!reader.HasAttributes)
                                             {
-                                                reader.Skip();
+                                                // leaves the reader on the element's end, which the loop then reads past
+                                                reader.ReadSubtree().Close();
                                                 continue;
                                             }
                                             string resource = reader.GetAttribute("rdf:resource");
@@ -1421,6 +1419,8 @@ namespace Lanteno.Core
                 Uri uri = new Uri(baseUri);
                 OntologyLoader ontologyLoader = new OntologyLoader();
                 ontologyLoader.schemaTable = schemaTable;
+                // kept in the table while it loads, so an import back to it ends there
+                ontologyLoader.Ontology = schemaTable[baseUri] = new Ontology();
                 ontologyLoader.Load(uri);
                 ontology = ontologyLoader.Ontology;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Xml;
 using Lanteno.Core;
 using Xunit;
 
@@ -74,6 +75,51 @@ namespace Lanteno.Tests
             Assert.Equal(new[] { "Vehicle", "Car", "Bike", "Part" }, Uris(o.Classes));
             Assert.Equal(new[] { "beetle" }, Uris(o.Instances));
             Assert.Equal(new[] { "Car" }, Uris(o.Classes["Vehicle"].Subclasses));
+        }
+
+        [Fact]
+        public void ObjectsAndChildrenMatchByUri()
+        {
+            // equal objects hash alike
+            Assert.True(new HashSet<OwlObject> { new OwlClass("Car") }.Contains(new OwlClass("Car")));
+            // a child added twice is held once, and removing it by value takes it out
+            OwlClass vehicle = new OwlClass("Vehicle");
+            OwlClass car = new OwlClass("Car", vehicle);
+            vehicle.Subclasses.Add(car);
+            Assert.Equal(new[] { "Car" }, Uris(vehicle.Subclasses));
+            vehicle.Subclasses.Remove(car);
+            Assert.Empty(vehicle.Subclasses);
+            Assert.Null(car.Parent);
+
+            // properties that are subproperties of each other are added and removed together
+            OwlObjectProperty drives = new OwlObjectProperty("drives");
+            OwlObjectProperty steers = new OwlObjectProperty("steers");
+            drives.Subproperties.Add(steers);
+            steers.Subproperties.Add(drives);
+            Ontology o = new Ontology();
+            OwlObjectPropertyCollection properties = new OwlObjectPropertyCollection(new Ontology());
+            properties.Add(drives);
+            o.ObjectProperties.Add(drives);
+            Assert.Equal(new[] { "drives", "steers" }, Uris(properties));
+            Assert.Equal(new[] { "drives", "steers" }, Uris(o.ObjectProperties));
+            properties.Remove(steers);
+            o.ObjectProperties.Remove(steers);
+            Assert.Empty(properties);
+            Assert.Empty(o.ObjectProperties);
+        }
+
+        [Fact]
+        public void InstanceOutsideAnOntologyWritesItsValues()
+        {
+            Ontology o = BuildVehicles();
+            OwlInstance loose = new OwlInstance(new OwlClass("Trailer"), "trailer");
+            loose.AddProperty(o.DatatypeProperties["hasWheels"].MakeReference("2"));
+            StringWriter sw = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(sw);
+            loose.ToXml(writer);
+            writer.Flush();
+
+            Assert.Contains(">2</hasWheels>", sw.ToString());
         }
 
         [Fact]
@@ -153,6 +199,33 @@ namespace Lanteno.Tests
         }
 
         [Fact]
+        public void LoaderLoadsImportsFromUris()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string a = Path.Combine(dir, "a.owl"), b = Path.Combine(dir, "b.owl"), bad = Path.Combine(dir, "bad.owl");
+            Func<string, string, string, string> owl = delegate(string self, string import, string cls)
+            {
+                return "<?xml version=\"1.0\"?><rdf:RDF xml:base=\"" + new Uri(self).AbsoluteUri + "\""
+                    + " xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:owl=\"http://www.w3.org/2002/07/owl#\">"
+                    + "<owl:Ontology rdf:about=\"\"><owl:imports rdf:resource=\"" + new Uri(import).AbsoluteUri + "\"/></owl:Ontology>"
+                    + "<owl:Class rdf:ID=\"" + cls + "\"/></rdf:RDF>";
+            };
+            // two ontologies that import each other
+            File.WriteAllText(a, owl(a, b, "Car"));
+            File.WriteAllText(b, owl(b, a, "Vehicle"));
+            File.WriteAllText(bad, owl(bad, a, "Bike").Replace("</rdf:RDF>", ""));
+            OntologyLoader loader = new OntologyLoader();
+            loader.Load(new Uri(a));
+
+            Assert.True(loader.Ontology.Classes.Contains("Car"));
+            Assert.True(loader.SchemaTable[new Uri(b).AbsoluteUri].Classes.Contains("Vehicle"));
+            // a malformed ontology is reported rather than loaded in part
+            Assert.Throws<XmlException>(() => Ontology.Load(new Uri(bad)));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void ExportedOntologyLoadsBack()
         {
             Ontology o = BuildVehicles();
@@ -213,6 +286,8 @@ namespace Lanteno.Tests
             Assert.Equal(id, new HashUriFactory().GetUri("http://example.org/garage#beetle"));
             Assert.StartsWith("ID", id);
             Assert.NotEqual(id, UriFactory<string>.Default.GetUri("http://example.org/garage#bmx"));
+            // every byte of the hash gives two digits
+            Assert.Equal("IDD41D8CD98F00B204E9800998ECF8427E", new HashUriFactory().GetUri(""));
         }
 
         internal static string[] Uris<T>(IEnumerable<IReference<T>> items) where T : IReferenceable
