@@ -1,5 +1,5 @@
 -- Coonda database (MariaDB dialect): tables, views, stored procedures and seed rows read by the
--- engine (004_coonda Authorizator) and the admin data library (sk.dordelix.coonda).
+-- engine (coonda Authorizator) and the admin data library (sk.dordelix.coonda).
 -- Loaded into database `coonda` by stubs/SqlServer/start.sh; SQL Server callers reach it through
 -- the TDS stand-in on 127.0.0.1:1433.
 --
