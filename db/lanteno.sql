@@ -1,5 +1,5 @@
 -- Lanteno ontology database (MariaDB dialect): the tables and stored procedures that
--- 010_LantenoCore (OntologyDatabase, DatabaseOntologyExporter, DatabaseStorage) calls.
+-- Lanteno.Core (OntologyDatabase, DatabaseOntologyExporter, DatabaseStorage) calls.
 -- Loaded into database `lanteno` by stubs/SqlServer/start.sh; SQL Server callers reach it
 -- through the TDS stand-in on 127.0.0.1:1433.
 --
