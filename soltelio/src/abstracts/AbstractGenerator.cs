@@ -7,7 +7,7 @@ namespace soltelio.abstracts
 	{
 		#region Protected Variables
 		protected XmlStreamer streamer;
-		protected IXMLConsumer xmlxonsumer;
+		protected IXMLConsumer xmlConsumer;
 		#endregion
 
 		#region Constructor
@@ -28,7 +28,7 @@ namespace soltelio.abstracts
 
 		public void setConsumer(IXMLConsumer consumer)
 		{
-			xmlxonsumer = consumer;
+			xmlConsumer = consumer;
 		}
 
 		/// <summary>
@@ -48,7 +48,7 @@ namespace soltelio.abstracts
 		void activateConsumer()
 		{
 			// setConsumer must have been called first, otherwise this throws on a null consumer.
-			xmlxonsumer.processXmlStream(streamer.XmlStream);
+			xmlConsumer.processXmlStream(streamer.XmlStream);
 		}
 
 	}

@@ -8,7 +8,7 @@ namespace soltelio.abstracts
 		#region Protected Variables
 		protected XmlStreamer streamer;
 		protected GeneralXMLReader reader;
-		protected IXMLConsumer xmlxonsumer;
+		protected IXMLConsumer xmlConsumer;
 		#endregion
 		
 		#region Constructor
@@ -23,7 +23,7 @@ namespace soltelio.abstracts
 
 		public void setConsumer(IXMLConsumer consumer)
 		{
-			xmlxonsumer=consumer;
+			xmlConsumer=consumer;
 		}
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace soltelio.abstracts
 
 		void activateConsumer()
 		{
-			xmlxonsumer.processXmlStream(streamer.XmlStream);
+			xmlConsumer.processXmlStream(streamer.XmlStream);
 		}
 
 		//to de defined by the derived class
