@@ -16,10 +16,10 @@ namespace Coonda.Tests
 	{
 		public string pipe, output;
 
-		public void processStream(Stream stream, string pipeModel)
+		public void processStream(Stream stream, string pipeName)
 		{
 			stream.Position = 0;
-			pipe = pipeModel;
+			pipe = pipeName;
 			output = new StreamReader(stream).ReadToEnd();
 		}
 

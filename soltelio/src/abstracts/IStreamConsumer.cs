@@ -8,6 +8,6 @@ namespace soltelio.abstracts
 		/// Receives the final serialized output together with the pipe name given to the
 		/// serializer.
 		/// </summary>
-		void processStream(Stream stream,string pipeModel);
+		void processStream(Stream stream,string pipeName);
 	}
 }

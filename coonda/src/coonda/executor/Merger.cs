@@ -33,12 +33,12 @@ namespace coonda.executor
 		/// <summary>
 		/// Implements interface IStreamConsumer
 		/// </summary>		
-		public void processStream(Stream stream, string pipeModel)
+		public void processStream(Stream stream, string pipeName)
 		{
 			stream.Position = 0;
 			StreamReader reader = new StreamReader(stream);
 
-			Streams.Add(pipeModel, reader.ReadToEnd().ToString());
+			Streams.Add(pipeName, reader.ReadToEnd().ToString());
 		}
 
 		public void StackStream()
