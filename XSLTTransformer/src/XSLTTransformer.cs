@@ -23,7 +23,7 @@ namespace XSLTTransformer
         {
             //This modules is only useful in stream mode
            
-             reader.streamType = true;
+             reader.streamType = GeneralXMLReaderType.STRING_READER;
            
         }
 
