@@ -16,7 +16,7 @@ namespace XHTMLSerializer
     {
         public XHTMLSerializer(HttpContext Vars, Hashtable Config, Hashtable sharedMemory) : base(Vars, Config, sharedMemory)
         {
-            reader.streamType = true;
+            reader.streamType = GeneralXMLReaderType.STRING_READER;
         }
         
         protected override void postParseOperations()
@@ -30,9 +30,7 @@ namespace XHTMLSerializer
             else
             {
                 // This cast throws unless totalInputXML really holds a MemoryStream.
-                MemoryStream totalInputXML = (MemoryStream)(object)reader.totalInputXML;
-                string totalInputAsString = streamToString(totalInputXML);
-                streamer.Write(totalInputAsString);
+                streamer.Write(streamToString((MemoryStream)reader.totalInputXML));
             }
         }
 
@@ -43,7 +41,6 @@ namespace XHTMLSerializer
             XPathDocument inputStream;
             MemoryStream outputStream;
             XmlTextWriter outputDoc;
-            Exception currentException;
 
             try
             {
@@ -54,8 +51,7 @@ namespace XHTMLSerializer
             {
                 // A failed load leaves the transformer unloaded. The Transform call below then
                 // fails, and that failure is caught and logged as well.
-                currentException = e;
-                CoondaLoger.addEntry("XHTMLSerializer\r\nCouldn't find xslt style sheet: " + Config["xslt_sheet"] + "\r\n" + currentException.Message + "\r\n\r\n" + currentException.StackTrace, EventLogEntryType.Error);
+                CoondaLoger.addEntry("XHTMLSerializer\r\nCouldn't find xslt style sheet: " + Config["xslt_sheet"] + "\r\n" + e.Message + "\r\n\r\n" + e.StackTrace, EventLogEntryType.Error);
             }
 
 
@@ -65,8 +61,7 @@ namespace XHTMLSerializer
             }
             catch (Exception e)
             {
-                currentException = e;
-                CoondaLoger.addEntry("XHTMLSerializer\r\nInvalid input XML stream. \r\n" + currentException.Message + "\r\n\r\n" + currentException.StackTrace, EventLogEntryType.Error);
+                CoondaLoger.addEntry("XHTMLSerializer\r\nInvalid input XML stream. \r\n" + e.Message + "\r\n\r\n" + e.StackTrace, EventLogEntryType.Error);
                 inputStream = new XPathDocument(new StringReader("<null />"));
             }
 
@@ -81,14 +76,12 @@ namespace XHTMLSerializer
             }
             catch (Exception e)
             {
-                currentException = e;
-                CoondaLoger.addEntry("XHTMLSerializer\r\nError in the XSLT transformation. \r\n" + currentException.Message + "\r\n\r\n" + currentException.StackTrace, EventLogEntryType.Error);
+                CoondaLoger.addEntry("XHTMLSerializer\r\nError in the XSLT transformation. \r\n" + e.Message + "\r\n\r\n" + e.StackTrace, EventLogEntryType.Error);
             }
             // Flush before reading the stream so any output the writer still buffers reaches
             // outputStream. Otherwise the written text would be cut short.
             outputDoc.Flush();
-            string totalOutputString = streamToString(outputStream);
-            streamer.Write(totalOutputString);
+            streamer.Write(streamToString(outputStream));
         }
     }
 }
