@@ -19,13 +19,12 @@ namespace FacticGenerator
 				"<link rel=\"stylesheet\" href=\"res/Factic/" + 
 					Config["css"]+
 					"\" type=\"text/css\"  media=\"screen\" charset=\"utf-8\" />");
-			streamer.streamType = true;
+			streamer.streamType = soltelio.abstracts.XmlStreamerType.STRING_WRITER;
 		}
 		
 		protected override void insertDataToStream()
 		{
 			Core factic;
-			string resultData = "";
 			bool coreInitLocalHandle = false;
 			
 			// One started core is stored in AppDomain data and reused by every later request until
@@ -34,7 +33,7 @@ namespace FacticGenerator
 			{
 				if (AppDomain.CurrentDomain.GetData("factic_core") == null)
 				{
-					factic = new Core((StreamWriter)null);
+					factic = new Core(null);
 					factic.Startup();
 					AppDomain.CurrentDomain.SetData("factic_core", factic);
 					coreInitLocalHandle = true;
@@ -70,8 +69,7 @@ namespace FacticGenerator
 				} else {
 					factic.ProcessRequest(stream, facticSession, Vars.Request.Params);
 				}
-				resultData = streamToString(stream);
-				streamer.stringStreamer.Write(resultData);
+				streamer.stringStreamer.Write(streamToString(stream));
 			}
 			catch(Exception e)
 			{
