@@ -85,8 +85,7 @@ namespace GoogleMapsGenerator
             if (l_Coordinates.Count!=0)
             {
                 XmlNode n_Coordinates = l_Coordinates[0];
-                    string coor = n_Coordinates.InnerText;
-                    return coor;             
+                    return n_Coordinates.InnerText;
             }
             return string.Empty;
         }
