@@ -16,7 +16,7 @@ namespace GLoginProcessor {
 			// Lookup must run before writing so the attributes carry the session values.
 			streamer.Streamer.WriteStartElement("UserAuth");
 			streamer.Streamer.WriteAttributeString("user_id", UserID.ToString());
-			streamer.Streamer.WriteAttributeString("user_login", UserLogin.ToString());
+			streamer.Streamer.WriteAttributeString("user_login", UserLogin);
 			streamer.Streamer.WriteEndElement();
 		}
 		private void GetUserData() {
