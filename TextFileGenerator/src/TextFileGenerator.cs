@@ -32,10 +32,10 @@ namespace TextFileGenerator
 				// buffer always fits.
 				char[] cbuf = new char[fsize];
 				StreamReader sr = new StreamReader( new FileStream(FileName, FileMode.Open, FileAccess.Read) );
-				int cout = sr.ReadBlock( cbuf, 0, (int)fsize);
+				int count = sr.ReadBlock( cbuf, 0, (int)fsize);
 				// Only the characters actually read are kept, since multi-byte encodings decode to
 				// fewer characters than bytes.
-				filereadbuf = new string(cbuf, 0, cout);
+				filereadbuf = new string(cbuf, 0, count);
 				sr.Close();
 			}
 			catch(Exception e)
