@@ -23,7 +23,7 @@ namespace soltelio.abstracts
 		}
 		#endregion
 
-		#region IBaseProcessor Members
+		#region IStreamProducer Members
 		public void setConsumer(IStreamConsumer consumer,string pipeName)
 		{
 			this.consumer=consumer;
