@@ -68,10 +68,10 @@ namespace sk.dordelix.coonda.Data.Coonda {
 		/// Links a configuration to a module in a pipe, recorded against the current application
 		/// user as operator.
 		/// </summary>
-		public static SPReturn CoupleWithPipe( int tmpConfigID, int ModuleID, int PipeID ) {
+		public static SPReturn CoupleWithPipe( int ConfigID, int ModuleID, int PipeID ) {
 			ArrayList param = new ArrayList();
 			param.Add(new System.Data.SqlClient.SqlParameter("@iModuleID", ModuleID));
-			param.Add(new System.Data.SqlClient.SqlParameter("@iConfigID", tmpConfigID));
+			param.Add(new System.Data.SqlClient.SqlParameter("@iConfigID", ConfigID));
 			param.Add(new System.Data.SqlClient.SqlParameter("@iPipeID", PipeID));
 			// Requires a current application user; the operator comes from the session, not from
 			// any object.
@@ -87,10 +87,10 @@ namespace sk.dordelix.coonda.Data.Coonda {
 		/// <summary>
 		/// Removes the link made by CoupleWithPipe for the same three IDs.
 		/// </summary>
-		public static SPReturn UncoupleWithPipe( int tmpConfigID, int ModuleID, int PipeID ) {
+		public static SPReturn UncoupleWithPipe( int ConfigID, int ModuleID, int PipeID ) {
 			ArrayList param = new ArrayList();
 			param.Add(new System.Data.SqlClient.SqlParameter("@iModuleID", ModuleID));
-			param.Add(new System.Data.SqlClient.SqlParameter("@iConfigID", tmpConfigID));
+			param.Add(new System.Data.SqlClient.SqlParameter("@iConfigID", ConfigID));
 			param.Add(new System.Data.SqlClient.SqlParameter("@iPipeID", PipeID));
 			param.Add(new System.Data.SqlClient.SqlParameter("@iOperatorID", sk.dordelix.coonda.Application.CustomApplication<sk.dordelix.coonda.Application.IBaseCustomApplication>.Current.User.UserID));
 			ArrayList output = new ArrayList();
