@@ -78,8 +78,6 @@ namespace sk.dordelix.coonda.Data.Coonda
 
         public static SPReturn Insert(ConfigParam obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iConfigID", obj.ConfigID));
             inParams.Add(new SqlParameter("@iParamSystemName", obj.ParamSystemName));
@@ -92,9 +90,7 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spConfigParamUpdate", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spConfigParamUpdate", inParams, outParams);
         }
 
         /// <summary>
@@ -103,8 +99,6 @@ namespace sk.dordelix.coonda.Data.Coonda
         /// </summary>
         public static SPReturn Update(ConfigParam obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iConfigID", obj.ConfigID));
             inParams.Add(new SqlParameter("@iParamSystemName", obj.ParamSystemName));
@@ -115,9 +109,7 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spConfigParamUpdate", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spConfigParamUpdate", inParams, outParams);
         }
 
         /// <summary>
@@ -125,8 +117,6 @@ namespace sk.dordelix.coonda.Data.Coonda
         /// </summary>
         public static SPReturn Delete(ConfigParam obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iConfigID", obj.ConfigID));
             inParams.Add(new SqlParameter("@iParamSystemName", obj.ParamSystemName));
@@ -136,9 +126,7 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spConfigParamDelete", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spConfigParamDelete", inParams, outParams);
         }
 
     }

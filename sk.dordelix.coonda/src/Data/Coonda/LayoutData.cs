@@ -66,8 +66,6 @@ namespace sk.dordelix.coonda.Data.Coonda
 
         public static SPReturn Insert(Layout obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iLayoutSystemName", obj.LayoutSystemName));
             inParams.Add(new SqlParameter("@iLayoutType", obj.LayoutType));
@@ -83,15 +81,11 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
             outParams.Add(new SqlParameter("@oIdentity", SqlDbType.Int, 255));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spLayoutInsert", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spLayoutInsert", inParams, outParams);
         }
 
         public static SPReturn Update(Layout obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iLayoutID", obj.LayoutID));
             inParams.Add(new SqlParameter("@iLayoutSystemName", obj.LayoutSystemName));
@@ -104,9 +98,7 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spLayoutUpdate", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spLayoutUpdate", inParams, outParams);
         }
 
         /// <summary>
@@ -115,8 +107,6 @@ namespace sk.dordelix.coonda.Data.Coonda
         /// </summary>
         public static SPReturn Delete(Layout obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iLayoutID", obj.LayoutID));
             inParams.Add(new SqlParameter("@iOperatorID", obj.OperatorID));
@@ -125,9 +115,7 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spLayoutDelete", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spLayoutDelete", inParams, outParams);
         }
 
     }

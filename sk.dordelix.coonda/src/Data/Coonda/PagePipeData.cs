@@ -55,8 +55,6 @@ namespace sk.dordelix.coonda.Data.Coonda
 
         public static SPReturn Insert(PagePipe obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iPageID", obj.PageID));
             inParams.Add(new SqlParameter("@iPipeID", obj.PipeID));
@@ -72,15 +70,11 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
             outParams.Add(new SqlParameter("@oIdentity", SqlDbType.Int, 255));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spPagePipeInsert", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spPagePipeInsert", inParams, outParams);
         }
 
         public static SPReturn Update(PagePipe obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             inParams.Add(new SqlParameter("@iPagePipeID", obj.PagePipeID));
             inParams.Add(new SqlParameter("@iPageID", obj.PageID));
@@ -94,15 +88,11 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spPagePipeUpdate", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spPagePipeUpdate", inParams, outParams);
         }
 
         public static SPReturn Delete(PagePipe obj)
         {
-            SPReturn ret;
-
             ArrayList inParams = new ArrayList();
             // The name is spelled with a capital I, unlike the other parameters; SQL Server
             // parameter names are not case-sensitive, so it still binds to @iPagePipeID.
@@ -113,9 +103,7 @@ namespace sk.dordelix.coonda.Data.Coonda
             outParams.Add(new SqlParameter("@oReturnValue", SqlDbType.Int, 255));
             outParams.Add(new SqlParameter("@oReturnMessage", SqlDbType.VarChar, 8000));
 
-            ret = CoondaApplication.ExecuteProcedure("cd_spPagePipeDelete", inParams, outParams);
-
-            return ret;
+            return CoondaApplication.ExecuteProcedure("cd_spPagePipeDelete", inParams, outParams);
         }
 
     }
