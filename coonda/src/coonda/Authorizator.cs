@@ -189,24 +189,24 @@ namespace coonda
 		{
 			var md5 = new MD5CryptoServiceProvider();
 			var encode = new UTF8Encoding();
-			byte[] UsedRange;
-			UsedRange = md5.ComputeHash(encode.GetBytes(Str));
+			byte[] hashBytes;
+			hashBytes = md5.ComputeHash(encode.GetBytes(Str));
 
-			String U = "";
-			String x = "";
+			String hexByte = "";
+			String hex = "";
 
-			foreach(byte j in UsedRange)
+			foreach(byte b in hashBytes)
 			{
-				int p = Convert.ToInt32(j);
-				U = string.Format("{0:X}", p);
+				int p = Convert.ToInt32(b);
+				hexByte = string.Format("{0:X}", p);
 
-				if(U.Length == 1)
-					U = "0" + U;
+				if(hexByte.Length == 1)
+					hexByte = "0" + hexByte;
 
-				x = x + U;
+				hex = hex + hexByte;
 			}
 
-			return x;
+			return hex;
 
 		}
 
