@@ -23,7 +23,7 @@ namespace coonda.modules
 			 */ 
 
 			// is alredy laod
-			if(IsModulLoaded(key)) return true;
+			if(IsModuleLoaded(key)) return true;
 
 			try
 			{
@@ -35,17 +35,16 @@ namespace coonda.modules
 				// go on all finde assemblies 
 				for(int i = 0; i < exportedTypes.Length; i++)
 				{
-					// buffer
-					Type buff = exportedTypes[i];
+					Type type = exportedTypes[i];
 
 					// find the first valid modle (valid base class) and add it to 
-					string validType = buff.BaseType.ToString();
-					if (validType == "soltelio.abstracts.AbstractGenerator"
-						|| validType == "soltelio.abstracts.AbstractSerializer"
-						|| validType == "soltelio.abstracts.AbstractTransformer")
+					string baseTypeName = type.BaseType.ToString();
+					if (baseTypeName == "soltelio.abstracts.AbstractGenerator"
+						|| baseTypeName == "soltelio.abstracts.AbstractSerializer"
+						|| baseTypeName == "soltelio.abstracts.AbstractTransformer")
 					{
 						// create CoondaModule object and add it to factory
-						ModuleList[key] = new CoondaModule(buff.FullName, assembly);
+						ModuleList[key] = new CoondaModule(type.FullName, assembly);
 						break;
 					}
 				}
@@ -63,7 +62,7 @@ namespace coonda.modules
 		/// <summary>
 		/// Determines whether modul is loaded
 		/// </summary>
-		public static bool IsModulLoaded(string key)
+		public static bool IsModuleLoaded(string key)
 		{
 			return ModuleList.ContainsKey(key);
 		}
@@ -81,9 +80,9 @@ namespace coonda.modules
 		/// Metoda vraci instatnci objektu hotoveho modulu odpovidajiho parametrum ze zasebou objektu.
 		/// </summary>
 		/// <param name="mm">Objekt ModuleModelu</param>
-		/// <param name="ie">objekt inerni fronty</param>
+		/// <param name="context">objekt inerni fronty</param>
 		/// <returns>Modul</returns>
-		public static AbstractModule getModule(ModuleModel mm, HttpContext ie,Hashtable sharedMemory)
+		public static AbstractModule getModule(ModuleModel mm, HttpContext context,Hashtable sharedMemory)
 		{
 			// secure not alredy load.
 			string key = mm.Dll + "_" + mm.confID;
@@ -98,7 +97,7 @@ namespace coonda.modules
 
 			// create new instance of choosed module
 			CoondaModule module = ModuleList[key] as CoondaModule;
-			return module.CreateNewInstance(ie, mm.Config, sharedMemory);
+			return module.CreateNewInstance(context, mm.Config, sharedMemory);
 		}
 	}
 	internal class CoondaModule
@@ -120,13 +119,13 @@ namespace coonda.modules
 		/// <summary>
 		/// Create new instance of loaded module (vraci hotovy modul s prednastavenym ioQueen objektem)
 		/// </summary>
-		/// <param name="ie">Inerni fronta</param>
+		/// <param name="context">Inerni fronta</param>
 		/// <returns>hotovy modul</returns>
-		public AbstractModule CreateNewInstance(HttpContext ie, Hashtable conf,Hashtable sharedMemory)
+		public AbstractModule CreateNewInstance(HttpContext context, Hashtable conf,Hashtable sharedMemory)
 		{
 			AbstractModule retVal = (AbstractModule)assembly.CreateInstance(name, false, BindingFlags.Public |
 											BindingFlags.Instance,
-										null, new object[] {ie, conf, sharedMemory}, null, null);
+										null, new object[] {context, conf, sharedMemory}, null, null);
 			if (retVal != null)
 				return retVal;
 			else
