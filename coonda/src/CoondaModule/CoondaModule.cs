@@ -36,7 +36,6 @@ namespace CoondaModule
 		{
 			HttpApplication app	=	(HttpApplication)source;
 			
-			HttpRequest request = app.Context.Request;
 
 
 			if(app.Context.Cache["controller"] == null)

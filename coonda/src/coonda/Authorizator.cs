@@ -149,8 +149,7 @@ namespace coonda
 				{
 					try
 					{
-						retVal = (int)result;
-						return retVal;
+						return (int)result;
 					}
 					catch
 					{

@@ -45,7 +45,7 @@ namespace coonda
 
 			Authorization authorization = this.authorizator.getAuthorization(context);
 
-			Executor ex = new Executor(context, pageModel, authorization);
+			new Executor(context, pageModel, authorization);
 		}
 
 		

@@ -73,7 +73,7 @@ namespace coonda.executor
 					ser = setSerializer(gen,tran,pm);
 
 					// than set target Merger which put datastreams into one output stream, set names for target o current pipe for which are setting serializer now
-					ser.setConsumer((IStreamConsumer)merger,pm.Name);
+					ser.setConsumer(merger,pm.Name);
 
 
 					// and then start processing (we did't need to set stream to transformers, because we set up to AbstractModule.consumer property of generator,
@@ -100,13 +100,10 @@ namespace coonda.executor
 		/// <returns></returns>
 		private AbstractGenerator setGenerator(PipeModel pipemodel)
 		{
-			AbstractGenerator gen = null;			
 			try
 			{
 				// inicialize generator objekt (first module in list of module for this pipe)
-				gen = (AbstractGenerator)CoondaModuleFactory.getModule(pipemodel.Modules[0], this.context, this.sharedMemory);
-
-				return gen;
+				return (AbstractGenerator)CoondaModuleFactory.getModule(pipemodel.Modules[0], this.context, this.sharedMemory);
 				
 			}
 			catch(Exception ex)

@@ -38,7 +38,7 @@ namespace coonda.executor
 			stream.Position = 0;
 			StreamReader reader = new StreamReader(stream);
 
-			Streams.Add(pipeModel, reader.ReadToEnd().ToString());
+			Streams.Add(pipeModel, reader.ReadToEnd());
 		}
 
 		public void StackStream()
