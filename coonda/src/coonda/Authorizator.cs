@@ -179,7 +179,7 @@ namespace coonda
 			connString.DataSource = this.configProvider.getMainConfParam("db_host");
 			connString.UserID = this.configProvider.getMainConfParam("db_user");
 			connString.Password = this.configProvider.getMainConfParam("db_pass");
-			connString.InitialCatalog = this.configProvider.getMainConfParam("db_database"); ;
+			connString.InitialCatalog = this.configProvider.getMainConfParam("db_database");
 
 			return connString.ConnectionString;
 		}

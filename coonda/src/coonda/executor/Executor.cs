@@ -57,7 +57,7 @@ namespace coonda.executor
 						if (!authorization.pipeAllowed(pm.Name))
 						{
 							// if not allowed, move to next pipe
-							continue;;
+							continue;
 						}
 					}
 
