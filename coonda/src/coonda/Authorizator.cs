@@ -149,8 +149,7 @@ namespace coonda
 				{
 					try
 					{
-						retVal = (int)result;
-						return retVal;
+						return (int)result;
 					}
 					catch
 					{
@@ -180,7 +179,7 @@ namespace coonda
 			connString.DataSource = this.configProvider.getMainConfParam("db_host");
 			connString.UserID = this.configProvider.getMainConfParam("db_user");
 			connString.Password = this.configProvider.getMainConfParam("db_pass");
-			connString.InitialCatalog = this.configProvider.getMainConfParam("db_database"); ;
+			connString.InitialCatalog = this.configProvider.getMainConfParam("db_database");
 
 			return connString.ConnectionString;
 		}
@@ -189,24 +188,24 @@ namespace coonda
 		{
 			var md5 = new MD5CryptoServiceProvider();
 			var encode = new UTF8Encoding();
-			byte[] UsedRange;
-			UsedRange = md5.ComputeHash(encode.GetBytes(Str));
+			byte[] hashBytes;
+			hashBytes = md5.ComputeHash(encode.GetBytes(Str));
 
-			String U = "";
-			String x = "";
+			String hexByte = "";
+			String hex = "";
 
-			foreach(byte j in UsedRange)
+			foreach(byte b in hashBytes)
 			{
-				int p = Convert.ToInt32(j);
-				U = string.Format("{0:X}", p);
+				int p = Convert.ToInt32(b);
+				hexByte = string.Format("{0:X}", p);
 
-				if(U.Length == 1)
-					U = "0" + U;
+				if(hexByte.Length == 1)
+					hexByte = "0" + hexByte;
 
-				x = x + U;
+				hex = hex + hexByte;
 			}
 
-			return x;
+			return hex;
 
 		}
 

@@ -38,7 +38,7 @@ namespace coonda.executor
 			stream.Position = 0;
 			StreamReader reader = new StreamReader(stream);
 
-			Streams.Add(pipeName, reader.ReadToEnd().ToString());
+			Streams.Add(pipeName, reader.ReadToEnd());
 		}
 
 		public void StackStream()
