@@ -34,8 +34,8 @@ namespace Privavel.Factic.Repository
                 propUri = new string[size];
                 for (int i = 0; i < state.Facet.PropertyURIs.Count; i++)
                 {
-                    string tmp = state.Facet.PropertyURIs[i];
-                    string[] parts = tmp.Split(new char[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
+                    string propertyURI = state.Facet.PropertyURIs[i];
+                    string[] parts = propertyURI.Split(new char[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
                     propNs[i] = parts[0] + "#"; //not a clean way to handle this, but its sufficent right now
                     propUri[i] = parts.Length == 1 ? parts[0] : parts[1];
                 }
@@ -183,9 +183,7 @@ namespace Privavel.Factic.Repository
             public static string ParseLocalName(string uri)
             {
                 int index = uri.IndexOf('#');
-                string localName = index >= 0 ? uri.Substring(index + 1, uri.Length - (index + 1)) : uri;
-
-                return localName;
+                return index >= 0 ? uri.Substring(index + 1, uri.Length - (index + 1)) : uri;
             }
         }
 
@@ -246,7 +244,7 @@ namespace Privavel.Factic.Repository
 
             foreach (var r in ontology.Classes)
             {
-                OwlClass c, tmp;
+                OwlClass c, topType;
                 Dictionary<string, OwlClass> superTypes;
 
                 c = r.Resolve();
@@ -263,10 +261,10 @@ namespace Privavel.Factic.Repository
                 }
 
                 // Walks up until a class has no parent. If a parent reference fails to resolve,
-                // the walk stops early and tmp is the last class that did resolve.
-                for(tmp = c; tmp.Parent != null; tmp = tmp.Parent.Resolve())
+                // the walk stops early and topType is the last class that did resolve.
+                for(topType = c; topType.Parent != null; topType = topType.Parent.Resolve())
                 {
-                    OwlClass o = tmp.Parent.Resolve();
+                    OwlClass o = topType.Parent.Resolve();
 
                     if(o == null)
                     {
@@ -277,7 +275,7 @@ namespace Privavel.Factic.Repository
                 }
 
                 // A class with no parent is recorded as its own top type.
-                topTypeHierarchyIndex[c.Uri] = tmp;
+                topTypeHierarchyIndex[c.Uri] = topType;
             }
 
             #endregion
@@ -422,9 +420,7 @@ namespace Privavel.Factic.Repository
 
         public Dictionary<string, string> GetComments(string uri)
         {
-            Dictionary<string, string> languagesToLabelsMap = new Dictionary<string, string>();
-
-            return languagesToLabelsMap;
+            return new Dictionary<string, string>();
         }
 
         /// <summary>
@@ -609,7 +605,6 @@ namespace Privavel.Factic.Repository
         public List<string> GetDirectResourcesAssociatedVia(string transitivePropertyURI, string uri)
         {
 
-            Ontology ontology = this.ontology;
             List<string> resources = new List<string>();
 
             // URIs without '#' are read against the ontology's base namespace, so "Car" and
@@ -716,9 +711,9 @@ namespace Privavel.Factic.Repository
 
 
 
-            OwlInstance instance2 = ontology.Instances[typeLocalName];
+            OwlInstance referencedInstance = ontology.Instances[typeLocalName];
 
-            if (instance2 != null)
+            if (referencedInstance != null)
             {
                 Dictionary<string, Dictionary<string, OwlInstance>> referencing;
                 Dictionary<string, OwlInstance> sources;
@@ -765,13 +760,13 @@ namespace Privavel.Factic.Repository
         {
             while (type != null)
             {
-                IReference<OwlClass> tmp = type.Parent;
+                IReference<OwlClass> parent = type.Parent;
 
-                if (tmp == null)
+                if (parent == null)
                 {
                     break;
                 }
-                type = tmp.Resolve();
+                type = parent.Resolve();
             }
             return type;
 
@@ -884,7 +879,6 @@ namespace Privavel.Factic.Repository
 
         public List<string> GetFacetedResourceURIs(Dictionary<string, FacetState> facetStates)
         {
-            Ontology ontology = this.ontology;
             infoList = new List<FacetInfo>();
            
             List<FacetState> stateList = new List<FacetState>();
@@ -930,7 +924,6 @@ namespace Privavel.Factic.Repository
 
         public int GetFacetedResourceCount(Dictionary<string, FacetState> facetStates)
         {
-            Ontology ontology = this.ontology;
             infoList = new List<FacetInfo>();
 
             List<FacetState> stateList = new List<FacetState>();
