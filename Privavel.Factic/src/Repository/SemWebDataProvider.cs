@@ -85,9 +85,7 @@ namespace Privavel.Factic.Repository
 
             // Only the first row's first value is read, and it is cast to Literal, so a URI in
             // that position throws InvalidCastException.
-            String result = ((Literal)resultSink.Bindings[0].Values[0]).Value;
-
-            return result;
+            return ((Literal)resultSink.Bindings[0].Values[0]).Value;
         }
 
         private List<List<string>> PerformTableQuery(String query)
@@ -196,17 +194,17 @@ namespace Privavel.Factic.Repository
             // Equivalent classes are left out as intermediates, so an instance typed with an
             // equivalent class still counts as a direct instance.
             List<String> equivalentClasses = GetAllEquivalentClassesOf(classURI);
-            String classesWithoutBlankNodes = "";
+            String equivalentClassFilter = "";
 
             foreach (String uri in equivalentClasses)
             {
                 // Every term ends in "&&", so the trailing !isBlank check that follows keeps the
                 // filter well formed, even when there are no equivalent classes.
-                classesWithoutBlankNodes += "?class != <" + uri + "> && ";
+                equivalentClassFilter += "?class != <" + uri + "> && ";
             }
 
             string queryGetDirectInstances = "SELECT DISTINCT ?uri WHERE { ?uri <" + Core.settings.nsRDF + "type> <" + classURI + ">. OPTIONAL { ?uri <" + Core.settings.nsRDF + "type> " +
-                "?class. ?class <" + Core.settings.nsRDFS + "subClassOf> <" + classURI + ">. FILTER ( ?class != <" + classURI + "> && " + classesWithoutBlankNodes + " !isBlank(?class))} " +
+                "?class. ?class <" + Core.settings.nsRDFS + "subClassOf> <" + classURI + ">. FILTER ( ?class != <" + classURI + "> && " + equivalentClassFilter + " !isBlank(?class))} " +
                 "FILTER(!Bound(?class)) }";
 
             return PerformListQuery(queryGetDirectInstances);
