@@ -112,21 +112,21 @@ namespace Privavel.Factic.ViewProcessor
         private void GenerateQuery(XmlWriter writer, RepositoryFacade repository, Session session)
         {
             writer.WriteStartElement("factic:query");
-            foreach (var rs in session.Facets.Values)
+            foreach (var fs in session.Facets.Values)
             {
                 // A facet whose only selection is its root restriction is not written into the
                 // query.
-                if (!rs.isSelected) continue;
+                if (!fs.isSelected) continue;
                 writer.WriteStartElement("factic:selectedFacet");
-                writer.WriteAttributeString("uri", rs.Facet.URI);
-                writer.WriteAttributeString("label", rs.Label);
+                writer.WriteAttributeString("uri", fs.Facet.URI);
+                writer.WriteAttributeString("label", fs.Label);
 
-                foreach (var r in rs.SelectedRestrictions.Values)
+                foreach (var r in fs.SelectedRestrictions.Values)
                 {
                     writer.WriteStartElement("factic:selectedRestriction");
                     writer.WriteAttributeString("uri", r.URI);
                     writer.WriteAttributeString("label", r.Label);
-                    GenerateParentRestriction(writer, rs, r);
+                    GenerateParentRestriction(writer, fs, r);
                     writer.WriteEndElement();
                 }
                 
