@@ -69,7 +69,7 @@ namespace Privavel.Factic.SessionState
             get
             {
                 if (SelectedRestrictions.Count == 0) return false;
-                if (SelectedRestrictions.Count == 1 && (object)SelectedRestrictions.Values.ToArray()[0] == (object)Facet.RootRestriction) return false;
+                if (SelectedRestrictions.Count == 1 && SelectedRestrictions.Values.ToArray()[0] == Facet.RootRestriction) return false;
                 return true;
             }
         }
@@ -98,7 +98,7 @@ namespace Privavel.Factic.SessionState
         public void InitializeRestrictionCounts(RepositoryFacade repository, Dictionary<string, FacetState> facetStates)
         {
             //psani dotazu na pocet zaznamu
-            Dictionary<string, Restriction> temp = SelectedRestrictions;
+            Dictionary<string, Restriction> savedSelection = SelectedRestrictions;
             SelectedRestrictions = new Dictionary<string, Restriction>();
             foreach (RestrictionState rs in Restrictions.Values)
             {
@@ -106,7 +106,7 @@ namespace Privavel.Factic.SessionState
                 rs.Count = repository.GetFacetedResourceCount(facetStates);               
                 SelectedRestrictions.Remove(rs.Restriction.URI);
             }
-            SelectedRestrictions = temp;
+            SelectedRestrictions = savedSelection;
         }
 
         /// <summary>
