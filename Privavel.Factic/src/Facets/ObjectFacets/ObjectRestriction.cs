@@ -24,8 +24,8 @@ namespace Privavel.Factic.Facets.ObjectFacets
                 }
                 else
                 {
-                    string[] tmp = LowerValue.Split('#');
-                    return (tmp.Length == 1) ? tmp[0] : tmp[1];
+                    string[] parts = LowerValue.Split('#');
+                    return (parts.Length == 1) ? parts[0] : parts[1];
                 }
             }
         }
