@@ -29,11 +29,11 @@ namespace Privavel.Factic.Facets.ObjectFacets
             string query = "";
             foreach(Restriction r in selectedRestrictions)
             {
-                ObjectRestriction r1=(ObjectRestriction)r;
+                ObjectRestriction objectRestriction=(ObjectRestriction)r;
                 if (query.Length > 0) query += " UNION ";
-                query += "{ { " + prefix + "value <" + PropertyURIs[PropertyURIs.Count - 1] + "> <" + r1.LowerValue + ">. } UNION ";
+                query += "{ { " + prefix + "value <" + PropertyURIs[PropertyURIs.Count - 1] + "> <" + objectRestriction.LowerValue + ">. } UNION ";
                 query += "  { " + prefix + "value <" + PropertyURIs[PropertyURIs.Count - 1] + "> " + prefix + "valueX. ";
-                query += prefix + "valueX <"+Core.settings.nsRDF +"type> <" + r1.LowerValue + ">. } }";
+                query += prefix + "valueX <"+Core.settings.nsRDF +"type> <" + objectRestriction.LowerValue + ">. } }";
             }
             // With one property, the value variable is the instance itself. Otherwise a chain of
             // prefix+i variables links ?uriInstance through the intermediate properties. For
