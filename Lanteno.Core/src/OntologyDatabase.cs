@@ -38,10 +38,10 @@ namespace Lanteno.Core {
 		/// Runs the database's setup procedure on a fresh connection.
 		/// </summary>
 		public void InitializeDatabase() {
-			SqlCommand selectOntologyCommand = new SqlCommand("InitializeDatabase", OpenSqlConnection());
-			selectOntologyCommand.CommandType = CommandType.StoredProcedure;
-			selectOntologyCommand.ExecuteNonQuery();
-			selectOntologyCommand.Connection.Close();
+			SqlCommand initializeCommand = new SqlCommand("InitializeDatabase", OpenSqlConnection());
+			initializeCommand.CommandType = CommandType.StoredProcedure;
+			initializeCommand.ExecuteNonQuery();
+			initializeCommand.Connection.Close();
 		}
 
 		//Ontology
@@ -96,11 +96,11 @@ namespace Lanteno.Core {
 		/// </summary>
 		private void SelectOntologyNamespaces(Ontology ontology) {
 			SqlConnection connection = OpenSqlConnection();
-			SqlCommand selectOntologyCommand = new SqlCommand("SelectOntologyNamespaces", connection);
-			selectOntologyCommand.Parameters.Add(new SqlParameter("@OntologyID", ontology.ID));
+			SqlCommand selectNamespacesCommand = new SqlCommand("SelectOntologyNamespaces", connection);
+			selectNamespacesCommand.Parameters.Add(new SqlParameter("@OntologyID", ontology.ID));
 
-			selectOntologyCommand.CommandType = CommandType.StoredProcedure;
-			SqlDataAdapter adapter = new SqlDataAdapter(selectOntologyCommand);
+			selectNamespacesCommand.CommandType = CommandType.StoredProcedure;
+			SqlDataAdapter adapter = new SqlDataAdapter(selectNamespacesCommand);
 			DataSet dataSet = new DataSet();
 			adapter.Fill(dataSet);
 			connection.Close();
@@ -378,13 +378,13 @@ namespace Lanteno.Core {
 		//ObjectProperty
 
 		public long SelectObjectPropertyId(string uri) {
-			SqlCommand selectTypeCommand = new SqlCommand("SelectObjectPropertyId", OpenSqlConnection());
-			selectTypeCommand.Parameters.Add(new SqlParameter("@Uri", uri));
-			selectTypeCommand.CommandType = CommandType.StoredProcedure;
-			long typeId = (long)selectTypeCommand.ExecuteScalar();
-			selectTypeCommand.Connection.Close();
+			SqlCommand selectCommand = new SqlCommand("SelectObjectPropertyId", OpenSqlConnection());
+			selectCommand.Parameters.Add(new SqlParameter("@Uri", uri));
+			selectCommand.CommandType = CommandType.StoredProcedure;
+			long propertyId = (long)selectCommand.ExecuteScalar();
+			selectCommand.Connection.Close();
 
-			return typeId;
+			return propertyId;
 		}
 
 		public OwlObjectProperty SelectObjectProperty(string uri) {
@@ -568,13 +568,13 @@ namespace Lanteno.Core {
 		//DatatypeProperty
 
 		public long SelectDatatypePropertyId(string uri) {
-			SqlCommand selectTypeCommand = new SqlCommand("SelectDatatypePropertyId", OpenSqlConnection());
-			selectTypeCommand.Parameters.Add(new SqlParameter("@Uri", uri));
-			selectTypeCommand.CommandType = CommandType.StoredProcedure;
-			long typeId = (long)selectTypeCommand.ExecuteScalar();
-			selectTypeCommand.Connection.Close();
+			SqlCommand selectCommand = new SqlCommand("SelectDatatypePropertyId", OpenSqlConnection());
+			selectCommand.Parameters.Add(new SqlParameter("@Uri", uri));
+			selectCommand.CommandType = CommandType.StoredProcedure;
+			long propertyId = (long)selectCommand.ExecuteScalar();
+			selectCommand.Connection.Close();
 
-			return typeId;
+			return propertyId;
 		}
 
 		public OwlDatatypeProperty SelectDatatypeProperty(string uri) {
@@ -704,13 +704,13 @@ namespace Lanteno.Core {
 		//Instance
 
 		public long SelectInstanceId(string uri) {
-			SqlCommand selectTypeCommand = new SqlCommand("SelectInstanceId", OpenSqlConnection());
-			selectTypeCommand.Parameters.Add(new SqlParameter("@Uri", uri));
-			selectTypeCommand.CommandType = CommandType.StoredProcedure;
-			long typeId = (long)selectTypeCommand.ExecuteScalar();
-			selectTypeCommand.Connection.Close();
+			SqlCommand selectCommand = new SqlCommand("SelectInstanceId", OpenSqlConnection());
+			selectCommand.Parameters.Add(new SqlParameter("@Uri", uri));
+			selectCommand.CommandType = CommandType.StoredProcedure;
+			long instanceId = (long)selectCommand.ExecuteScalar();
+			selectCommand.Connection.Close();
 
-			return typeId;
+			return instanceId;
 		}
 
 		public OwlInstance SelectInstance(string uri) {
@@ -726,9 +726,9 @@ namespace Lanteno.Core {
 				return null;
 			}
 
-			DataRow propRow = dataSet.Tables[0].Rows[0];
+			DataRow instanceRow = dataSet.Tables[0].Rows[0];
 
-			return SelectInstance(propRow);
+			return SelectInstance(instanceRow);
 		}
 
 		public OwlInstance SelectInstanceById(long id) {
@@ -744,9 +744,9 @@ namespace Lanteno.Core {
 				return null;
 			}
 
-			DataRow propRow = dataSet.Tables[0].Rows[0];
+			DataRow instanceRow = dataSet.Tables[0].Rows[0];
 
-			return SelectInstance(propRow);
+			return SelectInstance(instanceRow);
 		}
 
 		/// <summary>
@@ -802,18 +802,18 @@ namespace Lanteno.Core {
 				return null;
 			}
 
-			DataRow propRow = dataSet.Tables[0].Rows[0];
+			DataRow instanceRow = dataSet.Tables[0].Rows[0];
 
-			long instanceId = (long)propRow["InstanceID"];
-			IReference<OwlClass> type = propRow["Type"] != DBNull.Value ? new DatabaseTypeReference(this, (string)propRow["Type"]) : null;
+			long instanceId = (long)instanceRow["InstanceID"];
+			IReference<OwlClass> type = instanceRow["Type"] != DBNull.Value ? new DatabaseTypeReference(this, (string)instanceRow["Type"]) : null;
 
 			// The identifier passed in is used as the instance's identifier; the Uri column is not
 			// read.
 			OwlInstance instance = new OwlInstance(type, uri);
 			instance.ID = instanceId;
 
-			if ( propRow["Label"] != DBNull.Value ) {
-				instance.Label = (string)propRow["Label"];
+			if ( instanceRow["Label"] != DBNull.Value ) {
+				instance.Label = (string)instanceRow["Label"];
 			}
 
 			return instance;
@@ -855,17 +855,17 @@ namespace Lanteno.Core {
 		/// the object.
 		/// </summary>
 		public void UpdateInstance(OwlInstance instance) {
-			SqlCommand updateTypeCommand = new SqlCommand("UpdateInstance", OpenSqlConnection());
-			updateTypeCommand.Parameters.Add(new SqlParameter("@ID", instance.ID));
-			updateTypeCommand.Parameters.Add(new SqlParameter("@Uri", instance.Uri));
+			SqlCommand updateInstanceCommand = new SqlCommand("UpdateInstance", OpenSqlConnection());
+			updateInstanceCommand.Parameters.Add(new SqlParameter("@ID", instance.ID));
+			updateInstanceCommand.Parameters.Add(new SqlParameter("@Uri", instance.Uri));
 			if ( instance.Type != null ) {
-				updateTypeCommand.Parameters.Add(new SqlParameter("@Type", instance.Type.Uri));
+				updateInstanceCommand.Parameters.Add(new SqlParameter("@Type", instance.Type.Uri));
 			}
-			updateTypeCommand.Parameters.Add(new SqlParameter("@Label", instance.Label));
+			updateInstanceCommand.Parameters.Add(new SqlParameter("@Label", instance.Label));
 
-			updateTypeCommand.CommandType = CommandType.StoredProcedure;
-			updateTypeCommand.ExecuteNonQuery();
-			updateTypeCommand.Connection.Close();
+			updateInstanceCommand.CommandType = CommandType.StoredProcedure;
+			updateInstanceCommand.ExecuteNonQuery();
+			updateInstanceCommand.Connection.Close();
 		}
 
 		public void DeleteInstance(string uri) {
