@@ -257,11 +257,11 @@ namespace Lanteno.Core
         /// </param>
         private void ontology_PropertiesExporting(Object sender, ExportStatusEventArgs e)
         {
-            using (System.Data.SqlClient.SqlDataReader objecctProperties = exporter.Database.SelectObjectProperties())
+            using (System.Data.SqlClient.SqlDataReader objectProperties = exporter.Database.SelectObjectProperties())
             {
-                while (objecctProperties.Read())
+                while (objectProperties.Read())
                 {
-                    Int64 id = objecctProperties.GetInt64(0);
+                    Int64 id = objectProperties.GetInt64(0);
                     DatabaseObjectPropertyReference dr = new DatabaseObjectPropertyReference(exporter.Database, id);
                     OwlObjectProperty objectProperty = dr.Resolve();
                     objectProperty.ToXml(e.Writer);
@@ -361,10 +361,10 @@ namespace Lanteno.Core
             {
                 // ExportInstances is switched off for the schema export and then restored, so only
                 // classes and properties are written, whatever the exporter's setting.
-                Boolean b = exporter.ExportInstances;
+                Boolean exportInstances = exporter.ExportInstances;
                 exporter.ExportInstances = false;
                 exporter.Export(ontology);
-                exporter.ExportInstances = b;
+                exporter.ExportInstances = exportInstances;
             }
 
             this.makeShallowLookup = false;
@@ -565,10 +565,10 @@ namespace Lanteno.Core
                 // URI is held in objectData and ends the loop.
                 while (objectData == null && allInstanceObjectProperties.Read())
                 {
-                    String face = allInstanceObjectProperties.GetString(0);
-                    if (face != iuri)
+                    String parentUri = allInstanceObjectProperties.GetString(0);
+                    if (parentUri != iuri)
                     {
-                        objectData = new String[3] { allInstanceObjectProperties.GetString(1), allInstanceObjectProperties.GetString(2), face };
+                        objectData = new String[3] { allInstanceObjectProperties.GetString(1), allInstanceObjectProperties.GetString(2), parentUri };
                         break;
                     }
 
@@ -578,10 +578,10 @@ namespace Lanteno.Core
                 // The same read-ahead as above, for datatype property rows.
                 while (datatypeData == null && allInstanceDatatypeProperties.Read())
                 {
-                    String face = allInstanceDatatypeProperties.GetString(0);
-                    if (face != iuri)
+                    String parentUri = allInstanceDatatypeProperties.GetString(0);
+                    if (parentUri != iuri)
                     {
-                        datatypeData = new String[3] { allInstanceDatatypeProperties.GetString(1), allInstanceDatatypeProperties.GetString(2), face };
+                        datatypeData = new String[3] { allInstanceDatatypeProperties.GetString(1), allInstanceDatatypeProperties.GetString(2), parentUri };
                         break;
                     }
 
