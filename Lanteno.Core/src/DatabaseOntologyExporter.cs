@@ -121,29 +121,29 @@ namespace Lanteno.Core
                 foreach (IReference<OwlInstance> instanceRef in ontology.Instances)
                 {
                     OwlInstance instance = instanceRef.Resolve();
-                    long? otypeid = null;
+                    long? typeId = null;
                     // Instances without a type are written with a null TypeID.
                     if (instance.Type != null)
                     {
-                        string ot = instance.Type.Uri;
+                        string typeUri = instance.Type.Uri;
                         long id;
-                        if (!idcache.TryGetValue(ot, out id))
+                        if (!idcache.TryGetValue(typeUri, out id))
                         {
                             // A cache miss falls back to a single-row query and stops in the
                             // debugger if one is attached.
-                            id = db.SelectTypeId(ot);
-                            idcache[ot] = id;
+                            id = db.SelectTypeId(typeUri);
+                            idcache[typeUri] = id;
                             if (Debugger.IsAttached)
                                 Debugger.Break();
                         }
-                        otypeid = id;
+                        typeId = id;
                     }
                     // Breaks into an attached debugger for URIs over 100 characters.
                     if (instance.Uri.Length > 100 && Debugger.IsAttached)
                         Debugger.Break();
                     instanceTable.Rows.Add(
                         instance.Ontology.ID,
-                        otypeid,
+                        typeId,
                         instance.Uri,
                         instance.Label);
                     // Flushes each full batch of 25000 rows to bound memory.
@@ -265,7 +265,7 @@ namespace Lanteno.Core
             foreach (OwlNamespace ns in ontology.Namespaces)
                 db.InsertNamespace(ontology, ns);
             // NOTE: Export of instances are disabled when exporting imports!
-            bool tmp = exportInstances;
+            bool savedExportInstances = exportInstances;
             exportInstances = false;
             try
             {
@@ -292,7 +292,7 @@ namespace Lanteno.Core
             finally
             {
                 // Restored also when an import fails to load or export.
-                exportInstances = tmp;
+                exportInstances = savedExportInstances;
             }
         }
 
