@@ -319,12 +319,12 @@ namespace Lanteno.Core
 			// document always declares one.
 			writer.WriteAttributeString("xmlns", (string.IsNullOrEmpty(this.defaultNs)) ? DefaultNamespaceURI : this.defaultNs);
 			writer.WriteAttributeString("xml", "base", null, (string.IsNullOrEmpty(this.baseNs)) ? BaseNamespaceURI : this.baseNs);
-			Dictionary<string, string> nameToNamespaceTable = new Dictionary<string, string>();
+			Dictionary<string, string> namespaceToNameTable = new Dictionary<string, string>();
 			foreach (OwlNamespace nameSpace in this.namespaces)
 			{
 				// Maps URI to prefix so imports below can be written as entity references declared
 				// in the doctype; if two prefixes share a URI, the last one wins.
-				nameToNamespaceTable[nameSpace.BaseNamespace] = nameSpace.Name;
+				namespaceToNameTable[nameSpace.BaseNamespace] = nameSpace.Name;
 				nameSpace.ToXml(writer);
 			}
 
@@ -336,10 +336,10 @@ namespace Lanteno.Core
 			{
 				writer.WriteStartElement("imports", OwlNamespaceURI);
 				string nsString = ns.BaseNamespace;					
-				if (nameToNamespaceTable.ContainsKey(nsString))
+				if (namespaceToNameTable.ContainsKey(nsString))
 				{
 					writer.WriteStartAttribute("resource", RdfNamespaceURI);
-					writer.WriteEntityRef(nameToNamespaceTable[nsString]);
+					writer.WriteEntityRef(namespaceToNameTable[nsString]);
 					writer.WriteEndAttribute();
 				}
 				else writer.WriteAttributeString("resource", RdfNamespaceURI, nsString);
