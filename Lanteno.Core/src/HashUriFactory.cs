@@ -17,8 +17,8 @@ namespace Lanteno.Core
         public override string GetUri(string from)
         {
             StringBuilder sb = new StringBuilder();
-            byte[] bts = Encoding.UTF8.GetBytes(from);
-            byte[] hash = md5.ComputeHash(bts);
+            byte[] bytes = Encoding.UTF8.GetBytes(from);
+            byte[] hash = md5.ComputeHash(bytes);
             for (int i = 0; i < hash.Length; i++)
                 sb.Append(hash[i].ToString("X2"));
             // The "ID" prefix makes the result start with a letter.

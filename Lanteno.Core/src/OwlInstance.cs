@@ -77,8 +77,8 @@ namespace Lanteno.Core
 				if (oc != null)
 					if (oc.Ontology != this.Ontology && oc.Ontology.BaseNamespace != this.Ontology.BaseNamespace)
 					{
-						OwlNamespace onsp = this.Ontology.Namespaces.GetByValue(oc.Ontology.DefaultNamespace);
-						elt = (onsp != null ? onsp.Name : oc.Ontology.BaseNamespace) + ":" + oc.Uri;
+						OwlNamespace classNamespace = this.Ontology.Namespaces.GetByValue(oc.Ontology.DefaultNamespace);
+						elt = (classNamespace != null ? classNamespace.Name : oc.Ontology.BaseNamespace) + ":" + oc.Uri;
 					}
 			}
 

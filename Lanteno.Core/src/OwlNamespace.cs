@@ -81,15 +81,15 @@ namespace Lanteno.Core
             Type type=writer.GetType();
             // Reaches into the writer's private namespace stack by reflection, because the
             // attribute written above carries the entity text and not the URI.
-            FieldInfo f = type.GetField("nsStack", BindingFlags.NonPublic | BindingFlags.Instance);
-            Array array = (Array)f.GetValue(writer);
-            Type type2 = array.GetValue(0).GetType();
-            FieldInfo f2 = type2.GetField("ns", BindingFlags.NonPublic | BindingFlags.Instance);
-            FieldInfo f3 = type2.GetField("prefix", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo nsStackField = type.GetField("nsStack", BindingFlags.NonPublic | BindingFlags.Instance);
+            Array array = (Array)nsStackField.GetValue(writer);
+            Type entryType = array.GetValue(0).GetType();
+            FieldInfo nsField = entryType.GetField("ns", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo prefixField = entryType.GetField("prefix", BindingFlags.NonPublic | BindingFlags.Instance);
             for (int i = 0; i < array.Length; i++)
             {
                 object o = array.GetValue(i);
-                string p = (string)f3.GetValue(o);
+                string p = (string)prefixField.GetValue(o);
                 
                 // Every stack entry whose prefix matches this name gets the real URI, so later
                 // elements in this namespace resolve to the right prefix.
@@ -97,7 +97,7 @@ namespace Lanteno.Core
                 {
                     // Entries are value types, so the boxed copy changed here is written back into
                     // the array on the next line.
-                    f2.SetValue(o, value);
+                    nsField.SetValue(o, value);
                     array.SetValue(o, i);
                 }
             }
