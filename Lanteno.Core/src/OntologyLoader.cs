@@ -300,7 +300,7 @@ namespace Lanteno.Core
         {
             using (FileStream fs = File.OpenRead(filePath))
             {
-                Load((Stream)fs);
+                Load(fs);
             }
         }
 

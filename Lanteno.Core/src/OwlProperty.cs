@@ -149,7 +149,7 @@ namespace Lanteno.Core
                 writer.WriteStartElement("subPropertyOf","http://www.w3.org/2000/01/rdf-schema#");
 
                 // Resolve may return null; the reference Uri is written in that case.
-                OwlProperty prop = (OwlProperty)parent.Resolve();
+                OwlProperty prop = parent.Resolve();
                 writer.WriteStartAttribute("resource","http://www.w3.org/1999/02/22-rdf-syntax-ns#");
                 if (prop != null)
                 {
