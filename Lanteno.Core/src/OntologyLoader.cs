@@ -583,39 +583,39 @@ namespace Lanteno.Core
                                                     {
                                                         if (reader.Name == "owl:onProperty")
                                                         {
-                                                            string uri2 = reader.GetAttribute("rdf:resource");
-                                                            int tokenIndex2 = uri2.IndexOf('#');
-                                                            string uri3 = (tokenIndex2 >= 0) ? uri2.Substring(0, tokenIndex2) : string.Empty;
-                                                            string name2 = (tokenIndex2 >= 0) ? uri2.Substring(tokenIndex2 + 1, uri2.Length - (tokenIndex2 + 1)) : uri2;
+                                                            string resource = reader.GetAttribute("rdf:resource");
+                                                            int tokenIndex2 = resource.IndexOf('#');
+                                                            string uri2 = (tokenIndex2 >= 0) ? resource.Substring(0, tokenIndex2) : string.Empty;
+                                                            string name2 = (tokenIndex2 >= 0) ? resource.Substring(tokenIndex2 + 1, resource.Length - (tokenIndex2 + 1)) : resource;
 
                                                             // check all the ontologies for the namespace
-                                                            Ontology ontology2 = currentOntology;
+                                                            Ontology propertyOntology = currentOntology;
 
-                                                            if (!string.IsNullOrEmpty(uri3))
+                                                            if (!string.IsNullOrEmpty(uri2))
                                                             {
-                                                                OwlNamespace ns = currentOntology.Namespaces.GetByValue(uri3 + "#");
+                                                                OwlNamespace ns = currentOntology.Namespaces.GetByValue(uri2 + "#");
                                                                 if (ns != null)
                                                                 {
-                                                                    ontologyTable.TryGetValue(ns.Name, out ontology2);
+                                                                    ontologyTable.TryGetValue(ns.Name, out propertyOntology);
                                                                 }
                                                             }
 
                                                             // at least make sure we find an ontology we need...
-                                                            if (ontology2 != null)
+                                                            if (propertyOntology != null)
                                                             {
-                                                                if (ontology2.ObjectProperties.Contains(name2))
+                                                                if (propertyOntology.ObjectProperties.Contains(name2))
                                                                 {
-                                                                    propertyReference = new StrongReference<OwlProperty>(ontology2.ObjectProperties[name2]);
+                                                                    propertyReference = new StrongReference<OwlProperty>(propertyOntology.ObjectProperties[name2]);
                                                                 }
-                                                                else if (ontology2.DatatypeProperties.Contains(name2))
+                                                                else if (propertyOntology.DatatypeProperties.Contains(name2))
                                                                 {
-                                                                    propertyReference = new StrongReference<OwlProperty>(ontology2.DatatypeProperties[name2]);
+                                                                    propertyReference = new StrongReference<OwlProperty>(propertyOntology.DatatypeProperties[name2]);
                                                                 }
                                                                 // if we're referencing properties that haven't been loaded
                                                                 // yet, we need to circumvent this..
                                                                 else
                                                                 {
-                                                                    propertyReference = new WeakReference<OwlProperty>(ontology2, name2);
+                                                                    propertyReference = new WeakReference<OwlProperty>(propertyOntology, name2);
                                                                 }
                                                             }
                                                         }
@@ -1137,10 +1137,10 @@ namespace Lanteno.Core
                                             string importRef = null;
                                             if (importToken.Attributes.TryGetValue("rdf:resource", out importRef))
                                             {
-                                                string uri3 = importRef.TrimEnd('#');
-                                                if (!currentOntology.Imports.Contains(uri3) && !currentOntology.Imports.Contains(uri3 + '#'))
+                                                string importUri = importRef.TrimEnd('#');
+                                                if (!currentOntology.Imports.Contains(importUri) && !currentOntology.Imports.Contains(importUri + '#'))
                                                 {
-                                                    currentOntology.Imports.Add(uri3);
+                                                    currentOntology.Imports.Add(importUri);
                                                 }
                                             }
                                         }
@@ -1210,9 +1210,9 @@ namespace Lanteno.Core
                         if (prefix == "owl" && localName != "Thing")
                             continue;
 
-                        Ontology ontology2 = currentOntology;
+                        Ontology classOntology = currentOntology;
                         if (!string.IsNullOrEmpty(prefix))
-                               ontologyTable.TryGetValue(prefix, out ontology2);
+                               ontologyTable.TryGetValue(prefix, out classOntology);
 
                         string value = reader.GetAttribute("rdf:ID");
                         if (string.IsNullOrEmpty(value))
@@ -1226,7 +1226,7 @@ namespace Lanteno.Core
                         string uri = (tokenIndex >= 0) ? value.Substring(0, tokenIndex) : string.Empty;
                         string name2 = (tokenIndex >= 0) ? value.Substring(tokenIndex + 1, value.Length - (tokenIndex + 1)) : value;
 
-                        OwlClass instanceClass = (ontology2 != null) ? ontology2.Classes[localName] : null;
+                        OwlClass instanceClass = (classOntology != null) ? classOntology.Classes[localName] : null;
                         OwlInstance instance = new OwlInstance(instanceClass, name2);
                         // its values are added under the loaded ontology's optimizations
                         instance.Ontology = currentOntology;
@@ -1255,12 +1255,12 @@ namespace Lanteno.Core
                                     string propertyPrefix = reader.Prefix;
 
                                     // this is a property
-                                    Ontology ontology3 = currentOntology;
+                                    Ontology propertyOntology = currentOntology;
                                     if (!string.IsNullOrEmpty(propertyPrefix))
-                                        ontologyTable.TryGetValue(propertyPrefix, out ontology3);
-                                    if (ontology3 != null)
+                                        ontologyTable.TryGetValue(propertyPrefix, out propertyOntology);
+                                    if (propertyOntology != null)
                                     {
-                                        if (ontology3.ObjectProperties.Contains(propertyElement))
+                                        if (propertyOntology.ObjectProperties.Contains(propertyElement))
                                         {
                                             if (!reader.HasAttributes)
                                             {
@@ -1283,18 +1283,18 @@ namespace Lanteno.Core
 
                                             if (o != null)
                                             {
-                                                OwlObjectProperty objectProperty = ontology3.ObjectProperties[propertyElement];
+                                                OwlObjectProperty objectProperty = propertyOntology.ObjectProperties[propertyElement];
                                                 OwlObjectPropertyReference objectPropertyReference = new OwlObjectPropertyReference(
                                                     new StrongReference<OwlObjectProperty>(objectProperty),
                                                     new WeakReference<OwlInstance>(o, name3));
                                                 instance.Properties.Add(objectPropertyReference);
                                             }
                                         }
-                                        else if (ontology3.DatatypeProperties.Contains(propertyElement))
+                                        else if (propertyOntology.DatatypeProperties.Contains(propertyElement))
                                         {
                                             string propertyValue = reader.ReadString();
 
-                                            OwlDatatypeProperty datatypeProperty = ontology3.DatatypeProperties[propertyElement];
+                                            OwlDatatypeProperty datatypeProperty = propertyOntology.DatatypeProperties[propertyElement];
                                             OwlDatatypePropertyReference datatypePropertyReference = new OwlDatatypePropertyReference(
                                                 datatypeProperty, propertyValue);
 
