@@ -1119,7 +1119,7 @@ namespace Lanteno.Core
                             {
                                 tokenIndex = rdfType.IndexOf('#');
                                 string uri2 = (tokenIndex >= 0) ? rdfType.Substring(0, tokenIndex) : string.Empty;
-                                string name4 = (tokenIndex >= 0) ? rdfType.Substring(tokenIndex + 1, rdfType.Length - (tokenIndex + 1)) : rdfType;
+                                string typeName = (tokenIndex >= 0) ? rdfType.Substring(tokenIndex + 1, rdfType.Length - (tokenIndex + 1)) : rdfType;
 
                                 // these aren't class or instance definitions
                                 // this handles owl:Ontology definitions
@@ -1175,9 +1175,9 @@ namespace Lanteno.Core
                                                 ontologyTable[uri2] = childOntology;
                                             }
 
-                                            if (!childOntology.Classes.Contains(name4))
+                                            if (!childOntology.Classes.Contains(typeName))
                                             {
-                                                OwlClass owlClass = new OwlClass(name4);
+                                                OwlClass owlClass = new OwlClass(typeName);
                                                 childOntology.Classes.Add(owlClass);
                                             }
 
@@ -1185,7 +1185,7 @@ namespace Lanteno.Core
                                         }
                                     }
 
-                                    IReference<OwlClass> owlClassReference = new WeakReference<OwlClass>(o, name4);
+                                    IReference<OwlClass> owlClassReference = new WeakReference<OwlClass>(o, typeName);
                                     OwlInstance instance = new OwlInstance(owlClassReference,
                                         (string.IsNullOrEmpty(uri)) ? name2 : value);
 
